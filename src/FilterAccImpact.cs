@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 
 using DF;
+using SignalCache = DF.SignalCache;
 using Utilities;
 using Base;
 using System.Windows.Forms;
@@ -129,15 +130,15 @@ namespace EW4App
             if (DFController.Get().SampleRate < 2000)
             {
                 Coefs = FilterNTap1.SetupCoefficients(
-                        FilterNTap1.ENTapFilterType.LowPass, NUM_TAPS, FilterNTap1.EFilterWindowType.Rectangular, DFController.Get().SampleRate, -1, -1, 10, false);
+                        FilterNTap1.ENTapFilterType.eLowPass, NUM_TAPS, FilterNTap1.EFilterWindowType.eRectangular, DFController.Get().SampleRate, -1, -1, 10, false);
                 Coefs2 = FilterNTap1.SetupCoefficients(
-                       FilterNTap1.ENTapFilterType.HighPass, NUM_TAPS, FilterNTap1.EFilterWindowType.Rectangular, DFController.Get().SampleRate, -1, -1, 5, false);
+                       FilterNTap1.ENTapFilterType.eHighPass, NUM_TAPS, FilterNTap1.EFilterWindowType.eRectangular, DFController.Get().SampleRate, -1, -1, 5, false);
             } else
             {
                 Coefs = FilterNTap1.SetupCoefficients(
-                             FilterNTap1.ENTapFilterType.LowPass, NUM_TAPS, FilterNTap1.EFilterWindowType.Rectangular, DFController.Get().SampleRate / 13.5, -1, -1, 10, false);
+                             FilterNTap1.ENTapFilterType.eLowPass, NUM_TAPS, FilterNTap1.EFilterWindowType.eRectangular, DFController.Get().SampleRate / 13.5, -1, -1, 10, false);
                 Coefs2 = FilterNTap1.SetupCoefficients(
-                       FilterNTap1.ENTapFilterType.HighPass, NUM_TAPS, FilterNTap1.EFilterWindowType.Rectangular, DFController.Get().SampleRate / 13.5, -1, -1, 5, false);
+                       FilterNTap1.ENTapFilterType.eHighPass, NUM_TAPS, FilterNTap1.EFilterWindowType.eRectangular, DFController.Get().SampleRate / 13.5, -1, -1, 5, false);
             }
             // Releases buffers from an earlier start before replacing them.
             if (mCoefs != null)

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Xml.Serialization;
 using DF;
+using SignalCache = DF.SignalCache;
 using Base;
 using Utilities;
 using System.ServiceModel;

@@ -1,5 +1,6 @@
 using Base;
 using DF;
+using SignalCache = DF.SignalCache;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -60,12 +61,12 @@ namespace EW4App
             foreach (ChannelPair cp in ChannelMapping)
             {
                 var outChan = InternalChannelList[cp.mOutChanName];
-                if (outChan.Creator != EChannelCreator.Filter)
+                if (outChan.Creator != EChannelCreator.eccFilter)
                 {
                     var cds = outChan.LocalChannelDataSource;
                     if (cds != null)
                     {
-                        cds.MinMaxCalculationType = EMinMaxCalculation.Predefined;
+                        cds.MinMaxCalculationType = EMinMaxCalculation.eStaticPropagate;
 
                         // 0mV is 0 volts
                         cds.MinY = (float)outChan.OwnerCDPs[0].Sensor.SensorToVoltage(0, outChan);
@@ -93,9 +94,9 @@ namespace EW4App
                 // we make copies of these CDSs who get owned by the filter, so no need
                 // to check IsPassthrough
                 var outCds = outChan.OriginChannel.ChannelDataSource;
-                if (outChan.Creator != EChannelCreator.Filter)
+                if (outChan.Creator != EChannelCreator.eccFilter)
                 {
-                    if (outCds.MinMaxCalculationType == EMinMaxCalculation.Predefined)
+                    if (outCds.MinMaxCalculationType == EMinMaxCalculation.eStaticPropagate)
                     {
                         outCds.MinMaxCalculationType = inCds.MinMaxCalculationType;
                         outCds.MinY = inCds.MinY;
@@ -128,7 +129,7 @@ namespace EW4App
                 // 500mV is 0.500 volts
                 newCds.MaxY = (float)inChannel.OwnerCDPs[0].Sensor.SensorToVoltage(500, inChannel);
 
-                newCds.MinMaxCalculationType = EMinMaxCalculation.Predefined;
+                newCds.MinMaxCalculationType = EMinMaxCalculation.eStaticPropagate;
 
                 InternalCDSList.Add(newCds);
                 inChannel.LocalChannelDataSource = newCds;

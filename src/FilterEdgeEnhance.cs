@@ -7,6 +7,7 @@ using Interop.LMVEgHncLib;
 using Interop.LTMMLib;
 using Utilities;
 using DF;
+using SignalCache = DF.SignalCache;
 
 namespace EW4App
 {
@@ -26,7 +27,7 @@ namespace EW4App
             // Blank 64x64 bitmap, so the description always has an icon.
             this.mDescription.Icon = new Bitmap(64, 64);
 
-            this.ReqChannelType = EDFChannelDataType.eVideo;
+            this.ReqChannelType = EDFChannelDataType.VIDEO;
             this.BlockName = mDescription.DisplayName;
         }
 
@@ -151,7 +152,7 @@ namespace EW4App
 
             // With several video channels, mFilterIndex and mFilterInstance keep only the values
             // from the last channel that loaded the filter.
-            foreach (ChannelBase channel in this.InternalChannels(EDFChannelDataType.eVideo))
+            foreach (ChannelBase channel in this.InternalChannels(EDFChannelDataType.VIDEO))
             {
                 AVInputBlockChannel inChan = (AVInputBlockChannel)channel.OriginChannel;
 
@@ -163,7 +164,7 @@ namespace EW4App
                     // instance from an earlier channel is kept.
                     if (this.mFilterIndex == -1)
                     {
-                        Sysout.Get().DisplayUserMessage(EMessageSeverity.eError, "Unable to load input deinterlace filter.");
+                        Sysout.Get().DisplayUserMessage(EMessageSeverity.kError, "Unable to load input deinterlace filter.");
                         continue;
                     }
                     // The sub-object is found by adding the filter index to 512. A failed cast
@@ -176,7 +177,7 @@ namespace EW4App
                     this.mFilterIndex = play.AddFilter(mDescription.LongName);
                     if (this.mFilterIndex == -1)
                     {
-                        Sysout.Get().DisplayUserMessage(EMessageSeverity.eError, "Unable to load output deinterlace filter.");
+                        Sysout.Get().DisplayUserMessage(EMessageSeverity.kError, "Unable to load output deinterlace filter.");
                         continue;
                     }
                     this.mFilterInstance = play.Player.GetSubObject(512 + this.mFilterIndex) as LMVEdgEnh;

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 
 using Base;
 using DF;
+using SignalCache = DF.SignalCache;
 using Utilities;
 
 namespace EW4App
@@ -295,8 +296,8 @@ namespace EW4App
                 }
 
                 Sysout.Get().DisplayUserMessage(
-                    EMessageSeverity.EMSEVERITY_ERROR,
-                    EDUMOptions.EDUM_DisplayOk_Cancel,
+                    EMessageSeverity.kError,
+                    EDUMOptions.edumCOk,
                     "Event definition error: " + ex.Message + "\n\nYou must correct this error before moving on",
                     "Data error event definition parameters");
                 return;

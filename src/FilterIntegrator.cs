@@ -4,6 +4,7 @@ using System.Drawing;
 
 using Base;
 using DF;
+using SignalCache = DF.SignalCache;
 using Utilities;
 
 namespace EW4App

@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Xml.Serialization;
 using DF;
+using SignalCache = DF.SignalCache;
 using Base;
 using Utilities;
 using System.ServiceModel;
@@ -126,7 +127,7 @@ namespace EW4App
             }
             catch (Exception ex)
             {
-                Sysout.Get().DisplayUserMessage(EMessageSeverity.eMsgError, EDUMOptions.Normal,
+                Sysout.Get().DisplayUserMessage(EMessageSeverity.kError, EDUMOptions.edumCOk,
                     "Error: " + ex.Message + "\n\nYou must correct this error before moving on", "Data error in RMS parameters");
             }
         }

@@ -5,6 +5,7 @@ using System.Windows.Forms;
 
 using Base;
 using DF;
+using SignalCache = DF.SignalCache;
 using Utilities;
 using UIHelpers;
 
@@ -142,7 +143,7 @@ namespace EW4App
             catch (Exception ex)
             {
                 if (theIssue != null) Sysout.FlashControl(theIssue);
-                Sysout.Get().DisplayUserMessage(Base.EMessageSeverity.emsgError, EDUMOptions.edumCOk, "Error: " + ex.Message + "\n\nYou must correct this error before moving on", "Data error in Offset parameter");
+                Sysout.Get().DisplayUserMessage(Base.EMessageSeverity.kError, EDUMOptions.edumCOk, "Error: " + ex.Message + "\n\nYou must correct this error before moving on", "Data error in Offset parameter");
             }
         }
 
@@ -162,7 +163,7 @@ namespace EW4App
             catch (Exception ex)
             {
                 if (theIssue != null) Sysout.FlashControl(theIssue);
-                Sysout.Get().DisplayUserMessage(Base.EMessageSeverity.emsgError, EDUMOptions.edumCOk, "Error: " + ex.Message + "\n\nYou must correct this error before moving on", "Data error in Scale parameter");
+                Sysout.Get().DisplayUserMessage(Base.EMessageSeverity.kError, EDUMOptions.edumCOk, "Error: " + ex.Message + "\n\nYou must correct this error before moving on", "Data error in Scale parameter");
             }
         }
 

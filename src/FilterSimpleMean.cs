@@ -6,6 +6,7 @@ using System.Windows.Forms;
 
 using Base;
 using DF;
+using SignalCache = DF.SignalCache;
 using Utilities;
 using UIHelpers;
 
@@ -99,7 +100,7 @@ namespace EW4App
             }
             catch (Exception ex)
             {
-                Sysout.Get().DisplayUserMessage(EMessageSeverity.emsgError, EDUMOptions.edumCOk, "Error: " + ex.Message + "\n\nYou must correct this error before moving on", "Data error in filter window parameter");
+                Sysout.Get().DisplayUserMessage(EMessageSeverity.kError, EDUMOptions.edumCOk, "Error: " + ex.Message + "\n\nYou must correct this error before moving on", "Data error in filter window parameter");
             }
         }
 

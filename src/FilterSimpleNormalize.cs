@@ -4,6 +4,7 @@ using System.Windows.Forms;
 
 using Base;
 using DF;
+using SignalCache = DF.SignalCache;
 using Utilities;
 using UIHelpers;
 
@@ -81,7 +82,7 @@ namespace EW4App
                     ChannelDataSource lCDS = lChan.LocalChannelDataSource;
                     if (lCDS != null)
                     {
-                        lCDS.MinMaxCalculationType = EMinMaxCalculation.ccFixed;
+                        lCDS.MinMaxCalculationType = EMinMaxCalculation.eStaticPropagate;
                         lCDS.MinY = (float)lChan.OwnerCDPs[0].Sensor.SensorToVoltage(0, lChan);
                         lCDS.MaxY = (float)lChan.OwnerCDPs[0].Sensor.SensorToVoltage(100, lChan);
                     }
@@ -101,7 +102,7 @@ namespace EW4App
                 ChannelDataSource incds = lInChannel.ChannelDataSource;
                 lOutChannel = this.InternalChannelList[cp.mOutChanName];
                 ChannelDataSource cds = lOutChannel.OriginChannel.ChannelDataSource;
-                if (lOutChannel.Creator != EChannelCreator.eccFilter && cds.MinMaxCalculationType == EMinMaxCalculation.ccFixed)
+                if (lOutChannel.Creator != EChannelCreator.eccFilter && cds.MinMaxCalculationType == EMinMaxCalculation.eStaticPropagate)
                 {
                     cds.MinMaxCalculationType = incds.MinMaxCalculationType;
                     cds.MinY = incds.MinY;
@@ -120,7 +121,7 @@ namespace EW4App
                 cds.Name = inChannel.Name + " (data source)";
                 cds.MinY = (float)inChannel.OwnerCDPs[0].Sensor.SensorToVoltage(0, inChannel);
                 cds.MaxY = (float)inChannel.OwnerCDPs[0].Sensor.SensorToVoltage(100, inChannel);
-                cds.MinMaxCalculationType = EMinMaxCalculation.ccFixed;
+                cds.MinMaxCalculationType = EMinMaxCalculation.eStaticPropagate;
                 InternalCDSList.Add(cds);
                 inChannel.LocalChannelDataSource = cds;
                 // The channel now reads from this block's source instead of a source channel.

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using DF;
+using SignalCache = DF.SignalCache;
 using Utilities;
 using Base;
 using System.Windows.Forms;
@@ -118,8 +119,8 @@ namespace EW4App
             catch (Exception excep)
             {
                 Sysout.Get().DisplayUserMessage(
-                    EMessageSeverity.Error,
-                    EDUMOptions.Ok,
+                    EMessageSeverity.kError,
+                    EDUMOptions.edumCOk,
                     "Error: " + excep.Message + "\n\n" +
                     "You must correct this error before moving on",
                     "Data error in RMS parameters");

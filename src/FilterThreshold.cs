@@ -1,5 +1,6 @@
 using Base;
 using DF;
+using SignalCache = DF.SignalCache;
 using System;
 using System.Drawing;
 using System.ServiceModel;
