@@ -1,6 +1,5 @@
 using System;
 
-
 namespace EW4App
 {
     /// <summary>
@@ -27,11 +26,6 @@ namespace EW4App
         public static double[] SetupCoefficients(ENTapFilterType type, int numTaps, EFilterWindowType window,
             double sampleRate, double bandLowHz, double bandHighHz, double cutoffHz, bool reserved)
         {
-            if (numTaps <= 0)
-                throw new ArgumentOutOfRangeException("numTaps");
-            if (sampleRate <= 0)
-                throw new ArgumentOutOfRangeException("sampleRate");
-
             double[] coefs = new double[numTaps];
             double fc = cutoffHz / sampleRate;
             double centre = (numTaps - 1) / 2.0;
@@ -46,11 +40,8 @@ namespace EW4App
                 sum += coefs[n];
             }
 
-            if (sum != 0)
-            {
-                for (int n = 0; n < numTaps; n++)
-                    coefs[n] /= sum;
-            }
+            for (int n = 0; n < numTaps; n++)
+                coefs[n] /= sum;
 
             if (type == ENTapFilterType.eHighPass)
             {

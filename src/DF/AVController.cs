@@ -53,7 +53,7 @@ namespace DF
         /// <summary>
         /// Drops the controls, so the next run builds its chains anew.
         /// </summary>
-        public void Stop()
+        public void Reset()
         {
             mCaptures.Clear();
             mPlayers.Clear();

@@ -229,6 +229,7 @@ namespace DF
         public void InitDF()
         {
             mInputBlock.ClearCache();
+            AVController.Get().Reset();
             foreach (DFFilterBase filter in Chain)
             {
                 filter.PrepForRun();
@@ -248,7 +249,6 @@ namespace DF
         public void StopDF()
         {
             mInputBlock.Station.Stop();
-            AVController.Get().Stop();
             foreach (DFFilterBase filter in Chain)
             {
                 filter.StopDF();
