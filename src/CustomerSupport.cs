@@ -1,5 +1,4 @@
 using System;
-using System.Configuration;
 using System.Diagnostics;
 using System.IO;
 
@@ -54,20 +53,9 @@ namespace DF
             File.AppendAllText(ReportFilePath(), text + Environment.NewLine);
         }
 
-        /// <summary>
-        /// The crash report file in the data folder (appSettings "DataFolder", relative to the
-        /// program's folder); the folder is created when missing.
-        /// </summary>
         private static string ReportFilePath()
         {
-            string folder = ConfigurationManager.AppSettings["DataFolder"];
-            if (string.IsNullOrEmpty(folder))
-            {
-                folder = ".";
-            }
-            folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, folder);
-            Directory.CreateDirectory(folder);
-            return Path.Combine(folder, ReportFileName);
+            return Path.Combine(Base.DB.Get().DataFolder, ReportFileName);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Configuration;
+using System.Diagnostics;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 
@@ -20,15 +21,25 @@ namespace Base
             return sInstance;
         }
 
+        /// <summary>
+        /// The data folder of App.config, relative to the program's folder; made when missing.
+        /// </summary>
         public string DataFolder
         {
-            get { return mDataFolder; }
+            get
+            {
+                if (mDataFolder == null)
+                {
+                    mDataFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["DataFolder"]);
+                    Directory.CreateDirectory(mDataFolder);
+                }
+                return mDataFolder;
+            }
         }
 
         public void InitPhase1(SequencerBase seq)
         {
-            mDataFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, ConfigurationManager.AppSettings["DataFolder"] ?? "EW4Data");
-            Directory.CreateDirectory(mDataFolder);
+            Trace.WriteLine("DB: saved tests in " + DataFolder);
         }
 
         public void InitPhase2()
@@ -44,7 +55,7 @@ namespace Base
         /// </summary>
         public object OpenNewestTest()
         {
-            string[] files = Directory.GetFiles(mDataFolder, kTestPattern);
+            string[] files = Directory.GetFiles(DataFolder, kTestPattern);
             if (files.Length == 0)
             {
                 return null;
@@ -64,7 +75,7 @@ namespace Base
         {
             if (mTestFile == null)
             {
-                mTestFile = Path.Combine(mDataFolder, "Test_" + DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + ".ew4");
+                mTestFile = Path.Combine(DataFolder, "Test_" + DateTime.Now.ToString("yyyyMMdd_HHmmss_fff") + ".ew4");
             }
             using (FileStream fs = File.Create(mTestFile))
             {
