@@ -226,8 +226,13 @@ namespace DF
 
         #region Running
 
+        /// <summary>
+        /// Links the chain anew, so that parameters set since (the event generator's events) bind to
+        /// the channels, and prepares each filter for the run.
+        /// </summary>
         public void InitDF()
         {
+            Relink(0);
             mInputBlock.ClearCache();
             AVController.Get().Reset();
             foreach (DFFilterBase filter in Chain)
