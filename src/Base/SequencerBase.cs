@@ -18,16 +18,6 @@ namespace Base
     /// </summary>
     public class SequencerBase
     {
-        private int mPhase;
-
-        /// <summary>
-        /// The phase last started, 0 before the first.
-        /// </summary>
-        public int Phase
-        {
-            get { return mPhase; }
-        }
-
         public virtual void InitPhase1()
         {
             StartPhase(1);
@@ -45,7 +35,6 @@ namespace Base
 
         private void StartPhase(int inPhase)
         {
-            mPhase = inPhase;
             Trace.WriteLine("Sequencer: phase " + inPhase);
         }
     }
