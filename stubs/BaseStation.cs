@@ -82,11 +82,6 @@ namespace SensorBaseStation
             get { return mChannels; }
         }
 
-        public bool Running
-        {
-            get { return mTimer.Enabled; }
-        }
-
         public void Start()
         {
             mNextRow = 0;

@@ -38,7 +38,7 @@ namespace Interop.LTMMLib
             return (index >= 0 && index < mProcessors.Count) ? mProcessors[index] : null;
         }
 
-        public void Run(string inWhat)
+        protected void Run(string inWhat)
         {
             foreach (object processor in mProcessors)
             {

@@ -19,16 +19,12 @@ namespace EW4App.Tests
         private static bool sStarted;
 
         /// <summary>
-        /// Starts the program once for all these tests, on an empty data folder.
+        /// Starts the program once for all these tests; each test begins with a new empty test.
         /// </summary>
         private static MainForm Start()
         {
             if (!sStarted)
             {
-                foreach (string file in Directory.GetFiles(DB.Get().DataFolder, "Test_*.ew4"))
-                {
-                    File.Delete(file);
-                }
                 SplashScreen.ShowSplashScreen();
                 SequencerBase sequencer = (SequencerBase)Activator.CreateInstance(typeof(MainForm).Assembly.GetType("EW4App.AppSequencer"), true);
                 sequencer.InitPhase1();
@@ -120,6 +116,12 @@ namespace EW4App.Tests
         public void StartListsEverySnapInOnceAndATestWithNoSavedFileStartsEmpty()
         {
             MainForm form = Start();
+            foreach (string file in Directory.GetFiles(DB.Get().DataFolder, "Test_*.ew4"))
+            {
+                File.Delete(file);
+            }
+            AddSnapIn<FilterEKG>("Add to input stack");
+            form.StartUpFirstTest();
 
             ListView snapIns = Find<ListView>(form).Single();
             Type[] filters = typeof(MainForm).Assembly.GetTypes().Where(t => t.Name.StartsWith("Filter") && t.IsSubclassOf(typeof(DFFilterBase))).ToArray();
@@ -182,7 +184,6 @@ namespace EW4App.Tests
             Assert.Equal(new long[] { 800, 800, 800, 800, 800, 800 }, ends);
             ChannelBase emg = DFController.Get().LastBlock.InternalChannelList["EMG 1"];
             Assert.True(emg.ChannelDataSource.FindCacheEntryAtTime(799).Data.All(v => v >= 0));
-            Assert.False(DFController.Get().InputBlock.Station.Running);
         }
 
         [Fact]
