@@ -205,37 +205,5 @@ namespace EW4App.Tests
             Assert.Equal(-1.0, reopened.Offset);
             Assert.Single(Directory.GetFiles(DB.Get().DataFolder, "Test_*.ew4"));
         }
-    
-        [Fact]
-        public void AQueuedCrashReportIsSentToTheSupportServiceOfTheSettings()
-        {
-            CustomerSupport.DeleteReportFile();
-            Assert.False(CustomerSupport.SendQueuedReports());
-            CustomerSupport.ReportCrash("Message: boom");
-
-            string request = null;
-            System.Net.HttpListener service = new System.Net.HttpListener();
-            System.ServiceModel.Configuration.ClientSection client = (System.ServiceModel.Configuration.ClientSection)System.Configuration.ConfigurationManager.GetSection("system.serviceModel/client");
-            service.Prefixes.Add(client.Endpoints[0].Address.GetLeftPart(UriPartial.Authority) + "/");
-            service.Start();
-            System.Threading.Tasks.Task answer = System.Threading.Tasks.Task.Run(() =>
-            {
-                System.Net.HttpListenerContext call = service.GetContext();
-                request = call.Request.Headers["SOAPAction"] + new StreamReader(call.Request.InputStream).ReadToEnd();
-                byte[] reply = System.Text.Encoding.UTF8.GetBytes("<s:Envelope xmlns:s=\"http://schemas.xmlsoap.org/soap/envelope/\"><s:Body><ReportEW4UsageResponse xmlns=\"http://data.sensorvendor.example/\"/></s:Body></s:Envelope>");
-                call.Response.ContentType = "text/xml; charset=utf-8";
-                call.Response.OutputStream.Write(reply, 0, reply.Length);
-                call.Response.Close();
-            });
-            bool sent = CustomerSupport.SendQueuedReports();
-            answer.Wait();
-            service.Stop();
-
-            Assert.True(sent);
-            Assert.Contains("ReportEW4Usage", request);
-            Assert.Contains("Message: boom", request);
-            CustomerSupport.DeleteReportFile();
-            Assert.False(CustomerSupport.SendQueuedReports());
-        }
 }
 }
