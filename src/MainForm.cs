@@ -259,7 +259,8 @@ namespace EW4App
         }
 
         /// <summary>
-        /// Draws the newest seconds of each signal channel in its own strip, with the events of its data source.
+        /// Draws the newest seconds of each channel in its own strip: a signal with the events of its data source,
+        /// a camera as the spans whose frames arrived.
         /// </summary>
         private class PlotPanel : Panel
         {
@@ -267,6 +268,7 @@ namespace EW4App
             private List<ChannelBase> mChannels = new List<ChannelBase>();
             private List<List<float>> mData = new List<List<float>>();
             private List<long> mEnds = new List<long>();
+            private List<List<long[]>> mFrames = new List<List<long[]>>();
             private List<DataUser> mUsers = new List<DataUser>();
             private int mWindow = 1;
 
@@ -278,7 +280,7 @@ namespace EW4App
             }
 
             /// <summary>
-            /// Listens to the signal channels given, after leaving the data sources listened to before.
+            /// Listens to the channels given, after leaving the data sources listened to before.
             /// </summary>
             public void Connect(ChannelList inChannels)
             {
@@ -290,10 +292,11 @@ namespace EW4App
                 mChannels.Clear();
                 mData.Clear();
                 mEnds.Clear();
+                mFrames.Clear();
                 mWindow = Math.Max(1, (int)(kSeconds * DFController.Get().SampleRate));
                 foreach (ChannelBase chan in inChannels)
                 {
-                    if (chan.DataType != EDFChannelDataType.SIGNAL || chan.ChannelDataSource == null)
+                    if (chan.ChannelDataSource == null)
                     {
                         continue;
                     }
@@ -301,6 +304,7 @@ namespace EW4App
                     mChannels.Add(chan);
                     mData.Add(new List<float>());
                     mEnds.Add(0);
+                    mFrames.Add(new List<long[]>());
                     mUsers.Add(chan.ChannelDataSource.AddListener((sender, e) => OnDataReady(index, sender, e)));
                 }
                 Invalidate();
@@ -309,15 +313,23 @@ namespace EW4App
             private void OnDataReady(int inIndex, ChannelDataSource sender, DataUser.DataReadyEventArgs e)
             {
                 CacheEntry ce = sender.FindCacheEntryAtTime((long)e.mT1);
-                if (ce == null || ce.Data == null || ce.IoPending || (long)ce.T2 <= mEnds[inIndex])
+                if (ce == null || ce.IoPending || (long)ce.T2 <= mEnds[inIndex])
                 {
                     return;
                 }
-                List<float> data = mData[inIndex];
-                data.AddRange(ce.Data);
-                if (data.Count > mWindow)
+                if (ce.Data == null)
                 {
-                    data.RemoveRange(0, data.Count - mWindow);
+                    mFrames[inIndex].Add(new long[] { (long)ce.T1, (long)ce.T2 });
+                    mFrames[inIndex].RemoveAll(span => span[1] < (long)ce.T2 - mWindow);
+                }
+                else
+                {
+                    List<float> data = mData[inIndex];
+                    data.AddRange(ce.Data);
+                    if (data.Count > mWindow)
+                    {
+                        data.RemoveRange(0, data.Count - mWindow);
+                    }
                 }
                 mEnds[inIndex] = (long)ce.T2;
                 Invalidate();
@@ -362,6 +374,10 @@ namespace EW4App
                             g.DrawLine(Pens.Red, x, top, x, top + stripHeight);
                         }
                     }
+                    foreach (long[] span in mFrames[i])
+                    {
+                        g.FillRectangle(Brushes.LightSteelBlue, (span[0] - left) * xScale, top + 2, (span[1] - span[0]) * xScale - 1, stripHeight - 4);
+                    }
                     if (data.Count > 1)
                     {
                         PointF[] points = new PointF[data.Count];
@@ -373,7 +389,7 @@ namespace EW4App
                         }
                         g.DrawLines(Pens.Blue, points);
                     }
-                    string label = mChannels[i].Name + " [" + mChannels[i].Unit + "]  " + min.ToString("G3") + " .. " + max.ToString("G3");
+                    string label = (mChannels[i].DataType == EDFChannelDataType.VIDEO) ? mChannels[i].Name : mChannels[i].Name + " [" + mChannels[i].Unit + "]  " + min.ToString("G3") + " .. " + max.ToString("G3");
                     g.DrawString(label, Font, Brushes.Black, 2, top + 2);
                     g.ResetClip();
                 }
