@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 
 namespace DF
 {
@@ -25,6 +26,10 @@ namespace DF
             }
             string text = File.ReadAllText(path);
             var client = new EW4App.ServiceReference1.WebServiceSoapClient("WebServiceSoap");
+            // Under Mono the call can wait on this thread's Windows Forms context (the splash screen
+            // made one), which is not pumped while it blocks; so it runs without one.
+            SynchronizationContext context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
             try
             {
                 client.ReportEW4Usage(1, text);
@@ -34,6 +39,10 @@ namespace DF
             {
                 client.Abort();
                 throw;
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
             }
             return true;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using DF;
 using DF.SignalCache;
 using SensorBaseStation;
@@ -264,7 +265,7 @@ namespace EW4App.Tests
             Assert.Equal(0f, Output("Z2", 600)[400], 3);
             Assert.Equal(-90f, End("X2").ChannelDataSource.MinY);
         }
-    
+
         /// <summary>
         /// Asks for a fixed history and keeps each raw block it is given.
         /// </summary>
@@ -365,6 +366,8 @@ namespace EW4App.Tests
             FilterEventGenerator generator = new FilterEventGenerator();
             generator.FilteredEventParams.Add(new FilterEventGeneratorParam(rising));
             DFController.Get().AddFilter(DFController.Get().DFOutputFilterStackBlock, generator);
+            int raised = 0;
+            generator.FilteredEventParams[0].DataEventHappened += (sender, e) => raised++;
             Play(station);
 
             FilterCDS cds = (FilterCDS)End("A").ChannelDataSource;
@@ -373,7 +376,36 @@ namespace EW4App.Tests
             Assert.Equal(1L, (long)cds.Events[0].Duration);
             Assert.Equal(4L, (long)cds.Events[1].Time);
             Assert.Equal(2L, (long)cds.Events[1].Duration);
+            Assert.Equal(2, raised);
             AssertNear(new float[] { 0, 2, 0, 0, 2, 2, 0 }, Output("A", 7));
         }
-}
+
+        [Fact]
+        public void EachEventTypeFindsACrossingAtABlockEdgeOnceInTheInputStack()
+        {
+            BaseStation station = Connect(10, 3, "A [mV]\n0\n0\n0\n2\n2\n2\n0\n0\n0\n");
+            FilterEventGenerator generator = AddInput(new FilterEventGenerator());
+            generator.FilteredEventParams.Add(new FilterEventGeneratorParam(new EventDefinition(EEventType.EEventType_RisingCrossing, true, "Up", "", 1, 0)));
+            generator.FilteredEventParams.Add(new FilterEventGeneratorParam(new EventDefinition(EEventType.EEventType_FallingCrossing, false, "Down", "", 1, 0)));
+            generator.FilteredEventParams.Add(new FilterEventGeneratorParam(new EventDefinition(EEventType.EEventType_EnterBand, false, "Band", "", 1.5f, 2.5f)));
+            Play(station);
+
+            string[] found = ((FilterCDS)End("A").ChannelDataSource).Events.Select(eo => eo.Definition.Name + "@" + (long)eo.Time + "+" + (long)eo.Duration).ToArray();
+            Assert.Equal(new[] { "Up@3+3", "Band@3+0", "Down@6+0" }, found);
+        }
+
+        [Fact]
+        public void AddEventKeepsTimeOrderAndSkipsARepeatedOccurrence()
+        {
+            EventDefinition up = new EventDefinition(EEventType.EEventType_RisingCrossing, false, "Up", "", 1, 0);
+            EventDefinition down = new EventDefinition(EEventType.EEventType_FallingCrossing, false, "Down", "", 1, 0);
+            FilterCDS cds = new FilterCDS(new FilterAbsoluteValue());
+            cds.AddEvent(new EventOccurrence(up, new SampleTime(5L), new SampleTime(0L)));
+            cds.AddEvent(new EventOccurrence(up, new SampleTime(2L), new SampleTime(0L)));
+            cds.AddEvent(new EventOccurrence(up, new SampleTime(5L), new SampleTime(0L)));
+            cds.AddEvent(new EventOccurrence(down, new SampleTime(5L), new SampleTime(0L)));
+
+            Assert.Equal(new[] { "Up@2", "Up@5", "Down@5" }, cds.Events.Select(eo => eo.Definition.Name + "@" + (long)eo.Time).ToArray());
+        }
+    }
 }

@@ -80,16 +80,20 @@ namespace EW4App.Tests
             }
         }
 
-        /// <summary>
-        /// Enters text into the panel's field and leaves it; returns the caption of the message box
-        /// shown, which is closed, and whether the field was flashed.
-        /// </summary>
-        private static string Enter(string inField, string inText, out bool outFlashed)
+        private static T Field<T>(string inName) where T : Control
         {
-            TextBox box = Find<TextBox>(MainForm.Get().HostPanel).Single(t => t.Name == inField);
-            System.Drawing.Color normal = box.BackColor;
+            return Find<T>(MainForm.Get().HostPanel).Single(c => c.Name == inName);
+        }
+
+        /// <summary>
+        /// Runs the action, closing the message box it shows; returns that box's caption and text as
+        /// "caption: text", or null when none was shown, and whether the field was flashed meanwhile.
+        /// </summary>
+        internal static string Answer(Action inAction, Control inField, out bool outFlashed)
+        {
+            System.Drawing.Color normal = inField == null ? default(System.Drawing.Color) : inField.BackColor;
             bool flashed = false;
-            string caption = null;
+            string message = null;
             Timer timer = new Timer();
             timer.Interval = 50;
             timer.Tick += delegate
@@ -98,18 +102,33 @@ namespace EW4App.Tests
                 {
                     if (form.Modal)
                     {
-                        flashed = box.BackColor != normal;
-                        caption = form.Text;
-                        form.Close();
+                        flashed |= inField != null && inField.BackColor != normal;
+                        // Mono's message box keeps its text in this field.
+                        message = form.Text + ": " + form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                        // Closed once the field's flashing is over, as a user reading the message would.
+                        if (inField == null || inField.BackColor == normal)
+                        {
+                            form.Close();
+                        }
                     }
                 }
             };
             timer.Start();
-            box.Text = inText;
-            typeof(Control).GetMethod("OnValidated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty });
+            inAction();
             timer.Dispose();
             outFlashed = flashed;
-            return caption;
+            return message;
+        }
+
+        /// <summary>
+        /// Enters text into the panel's field and leaves it; returns the message box shown, which is
+        /// closed, and whether the field was flashed.
+        /// </summary>
+        private static string Enter(string inField, string inText, out bool outFlashed)
+        {
+            TextBox box = Field<TextBox>(inField);
+            box.Text = inText;
+            return Answer(() => typeof(Control).GetMethod("OnValidated", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(box, new object[] { EventArgs.Empty }), box, out outFlashed);
         }
 
         [Fact]
@@ -147,7 +166,7 @@ namespace EW4App.Tests
             SelectBlock(mean);
             Assert.Equal("Simple mean filter", form.HostPanel.Controls[0].Text);
             bool flashed;
-            Assert.Equal("Data error in filter window parameter", Enter("windowSizeTextBox", "5", out flashed));
+            Assert.StartsWith("Data error in filter window parameter: ", Enter("windowSizeTextBox", "5", out flashed));
             Assert.Equal(100, mean.WindowWidth);
             Assert.False(form.Dirty);
             Assert.Null(Enter("windowSizeTextBox", "50", out flashed));
@@ -156,7 +175,7 @@ namespace EW4App.Tests
 
             SelectBlock(scale);
             Assert.Equal("Scale Offset", form.HostPanel.Controls[0].Text);
-            Assert.Equal("Data error in Scale parameter", Enter("scaleTextBox", "two", out flashed));
+            Assert.StartsWith("Data error in Scale parameter: ", Enter("scaleTextBox", "two", out flashed));
             Assert.True(flashed);
             Assert.Equal(1.0, scale.Scale);
             Assert.Null(Enter("scaleTextBox", "3", out flashed));
@@ -205,5 +224,179 @@ namespace EW4App.Tests
             Assert.Equal(-1.0, reopened.Offset);
             Assert.Single(Directory.GetFiles(DB.Get().DataFolder, "Test_*.ew4"));
         }
-}
+
+        [Fact]
+        public void CreatingAnEventChecksEachFieldAndPickingADefinitionMakesItTheParameter()
+        {
+            MainForm form = Start();
+            EventDefinition taken = new EventDefinition(EEventType.EEventType_EnterBand, false, "Band " + Guid.NewGuid(), "In the band", 1, 2);
+            DFController.Get().AddUniqueEventDefinition(taken);
+            FilterEventGenerator generator = AddSnapIn<FilterEventGenerator>("Add to output stack");
+            Click("Save");
+            SelectBlock(generator);
+            Field<TabControl>("uiTopControl").SelectedIndex = 1;
+            Button create = Field<Button>("createEventButton");
+            string name = "Rise " + Guid.NewGuid();
+            bool flashed;
+            foreach (string[] check in new[]
+            {
+                new[] { "0", name, "1", "typeComboBox", "Please specify the event type" },
+                new[] { "1", "", "1", "nameTextBox", "Please specify a non-blank event name" },
+                new[] { "1", taken.Name, "1", "nameTextBox", "Name already used" },
+                new[] { "1", name, "one", "v1TextBox", "Event definition error: " },
+            })
+            {
+                Field<ComboBox>("typeComboBox").SelectedIndex = int.Parse(check[0]);
+                Field<TextBox>("nameTextBox").Text = check[1];
+                Field<TextBox>("v1TextBox").Text = check[2];
+                Assert.Contains(check[4], Answer(create.PerformClick, Field<Control>(check[3]), out flashed));
+                Assert.True(flashed, check[3]);
+            }
+            Assert.False(form.Dirty);
+
+            Field<TextBox>("v1TextBox").Text = "1.5";
+            Field<TextBox>("descrEnterTextBox").Text = "Rises through 1.5";
+            Assert.Null(Answer(create.PerformClick, null, out flashed));
+            EventDefinition created = DFController.Get().EDList.Last();
+            Assert.Equal(new object[] { name, EEventType.EEventType_RisingCrossing, 1.5f }, new object[] { created.Name, created.Type, created.V1 });
+            Assert.Contains(created, DFController.Get().CurrentTest.TCD.EventDefinitionList);
+            Assert.Same(created, Field<ComboBox>("eventSelectorComboBox").SelectedItem);
+            Assert.Same(created, generator.FilteredEventParams.Single().EventDef);
+            Assert.True(form.Dirty);
+
+            Field<ComboBox>("eventSelectorComboBox").SelectedItem = taken;
+            Assert.Equal("In the band", Field<TextBox>("descriptionTextBox").Text);
+            Assert.Same(taken, generator.FilteredEventParams.Single().EventDef);
+        }
+
+        [Fact]
+        public void ASavedTestReopensWithItsEventDefinitions()
+        {
+            Start();
+            EventDefinition drop = new EventDefinition(EEventType.EEventType_FallingCrossing, true, "Drop " + Guid.NewGuid(), "Falls through 0", 0, 0);
+            DFController.Get().CurrentTest.TCD.EventDefinitionList.Add(drop);
+            AddSnapIn<FilterEventGenerator>("Add to input stack").FilteredEventParams.Add(new FilterEventGeneratorParam(drop));
+            Click("Save");
+
+            MainForm.Get().StartUpFirstTest();
+            FilterEventGenerator reopened = (FilterEventGenerator)DFController.Get().Chain.Single();
+            EventDefinition back = DFController.Get().MatchED(drop);
+            Assert.NotSame(drop, back);
+            Assert.Same(back, reopened.FilteredEventParams.Single().EventDef);
+            Assert.Equal(new object[] { EEventType.EEventType_FallingCrossing, true, "Falls through 0" }, new object[] { back.Type, back.HasDuration, back.Description });
+            SelectBlock(reopened);
+            Assert.Same(back, Field<ComboBox>("eventSelectorComboBox").SelectedItem);
+        }
+
+        /// <summary>
+        /// A test on a base station with one camera, the video filter added to the stack and shown
+        /// with its check boxes cleared.
+        /// </summary>
+        private static T ShowVideoFilter<T>(string inButton) where T : DFFilterBase
+        {
+            Start();
+            DataFlowTests.Connect(10, 2, "A [mV]\n1\n2\n", 1);
+            T filter = AddSnapIn<T>(inButton);
+            SelectBlock(filter);
+            Check(false);
+            return filter;
+        }
+
+        private static void Check(bool inChecked)
+        {
+            foreach (CheckBox box in Find<CheckBox>(MainForm.Get().HostPanel))
+            {
+                box.CheckState = inChecked ? CheckState.Checked : CheckState.Unchecked;
+            }
+        }
+
+        private static object Processor(bool inCapture)
+        {
+            AVInputBlockChannel camera = (AVInputBlockChannel)DFController.Get().InputBlock.InternalChannelList["Camera 1"];
+            return inCapture ? AVController.Get().GetCaptureForChannel(camera).Capture.GetSubObject(512)
+                : AVController.Get().GetPlayerForChannel(camera).Player.GetSubObject(512);
+        }
+
+        [Fact]
+        public void AutoContrastInTheInputStackSetsTheCapturesProcessor()
+        {
+            ShowVideoFilter<FilterAutoContrast>("Add to input stack");
+            Click("Start");
+            Interop.LMVAutoContLib.LMVAutoCont processor = (Interop.LMVAutoContLib.LMVAutoCont)Processor(true);
+            Assert.False(processor.EnableAutoCont);
+            Check(true);
+            Assert.True(processor.EnableAutoCont);
+            Click("Stop");
+        }
+
+        [Fact]
+        public void AutoIntensityInTheOutputStackSetsThePlayersProcessor()
+        {
+            ShowVideoFilter<FilterAutoIntensity>("Add to output stack");
+            Click("Start");
+            Interop.LMVAutoIntLib.LMVAutoInt processor = (Interop.LMVAutoIntLib.LMVAutoInt)Processor(false);
+            Assert.False(processor.EnableAutoInt);
+            Check(true);
+            Assert.True(processor.EnableAutoInt);
+            Assert.Null(Processor(true));
+            Click("Stop");
+        }
+
+        [Fact]
+        public void AutoLevelInTheInputStackSetsTheCapturesProcessor()
+        {
+            ShowVideoFilter<FilterAutoLevel>("Add to input stack");
+            Click("Start");
+            Interop.LMVAutoLvlLib.LMVAutoLvl processor = (Interop.LMVAutoLvlLib.LMVAutoLvl)Processor(true);
+            Assert.False(processor.EnableAutoLvl);
+            Check(true);
+            Assert.True(processor.EnableAutoLvl);
+            Click("Stop");
+        }
+
+        [Fact]
+        public void DeinterlaceInTheOutputStackSetsThePlayersProcessorAndTheFramesReachThePlot()
+        {
+            ShowVideoFilter<FilterDeinterlace>("Add to output stack");
+            Click("Start");
+            Interop.LMVDeinterlaceLib.LMVDeinterlace processor = (Interop.LMVDeinterlaceLib.LMVDeinterlace)Processor(false);
+            Assert.Equal(new[] { false, false }, new[] { processor.Enabled, processor.AutoDeinterlace });
+            Check(true);
+            Assert.Equal(new[] { true, true }, new[] { processor.Enabled, processor.AutoDeinterlace });
+
+            DFController.Get().InputBlock.Station.DeliverNextBlock();
+            Click("Stop");
+            Control plot = Find<Panel>(MainForm.Get()).Single(p => p.GetType().Name == "PlotPanel");
+            List<List<long[]>> frames = (List<List<long[]>>)plot.GetType().GetField("mFrames", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(plot);
+            Assert.Empty(frames[0]);
+            Assert.Equal(new long[] { 0, 2 }, frames[1].Single());
+        }
+
+        [Fact]
+        public void EdgeEnhanceInTheInputStackSetsTheCapturesProcessorAndItsMultiplier()
+        {
+            ShowVideoFilter<FilterEdgeEnhance>("Add to input stack");
+            Field<TextBox>("txtMultiplier").Text = "200";
+            Click("Start");
+            Interop.LMVEgHncLib.LMVEdgEnh processor = (Interop.LMVEgHncLib.LMVEdgEnh)Processor(true);
+            Assert.Equal(new object[] { false, false, 200 }, new object[] { processor.Enabled, processor.EnableMultiplier, processor.Multiplier });
+            Check(true);
+            Field<TextBox>("txtMultiplier").Text = "500";
+            Assert.Equal(new object[] { true, true, 500 }, new object[] { processor.Enabled, processor.EnableMultiplier, processor.Multiplier });
+            Click("Stop");
+        }
+
+        [Fact]
+        public void AVideoProcessorTheToolkitLacksGivesTheUnableToLoadMessage()
+        {
+            FilterAutoLevel filter = ShowVideoFilter<FilterAutoLevel>("Add to output stack");
+            object description = typeof(FilterAutoLevel).GetField("mDescription", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(filter);
+            description.GetType().GetField("mLongName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(description, "No such processor");
+            bool flashed;
+            Assert.Equal("EW4App: Unable to load output AutoLevel filter.", Answer(() => Click("Start"), null, out flashed));
+            Click("Stop");
+            Assert.Null(filter.FilterInstance);
+            Assert.Null(Processor(false));
+        }
+    }
 }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.ServiceModel;
 using System.Threading;
 using DF;
@@ -162,14 +163,21 @@ namespace EW4App.Tests
         }
 
         [Fact]
-        public void AQueuedCrashReportIsSentToTheStandInAndDeletedAfterwards()
+        public void ACrashInARunIsQueuedThenSentToTheStandInAndDeleted()
         {
             CustomerSupport.DeleteReportFile();
-            CustomerSupport.ReportCrash("Message: boom");
+            SensorBaseStation.BaseStation station = DataFlowTests.Connect(10, 300, DataFlowTests.Csv("A,B,C,D", 600, i => "0,0,1,1"));
+            DataFlowTests.AddInput(new FilterAccInclination());
+            Exception crash = Record.Exception(() => DataFlowTests.Play(station));
+            DFController.Get().StopDF();
+            typeof(MainForm).Assembly.GetType("EW4App.EW4MainProgram").GetMethod("Application_ThreadException", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { null, new ThreadExceptionEventArgs(crash) });
+            Assert.Contains("FilterAccInclination.ProcessMultiChansBuffer", File.ReadAllText(Path.Combine(Base.DB.Get().DataFolder, "CrashReport.txt")));
+
             using (StandIn service = new StandIn())
             {
                 Assert.True(CustomerSupport.SendQueuedReports());
-                Assert.Contains("ReportEW4Usage #1 version=1 data=Message: boom", service.Stop());
+                Assert.Contains("ReportEW4Usage #1 version=1 data=Message: " + crash.Message, service.Stop());
             }
             CustomerSupport.DeleteReportFile();
             Assert.False(CustomerSupport.SendQueuedReports());
