@@ -317,41 +317,39 @@ namespace EW4App.Tests
                 : AVController.Get().GetPlayerForChannel(camera).Player.GetSubObject(512);
         }
 
+        /// <summary>
+        /// Starts the video filter from its panel with Enable cleared; the processor on the camera's capture
+        /// control (input stack) or play control (output stack) is disabled, then enabled once Enable is set.
+        /// </summary>
+        private static void AssertEnableReachesTheProcessor<T, TProcessor>(string inButton, Func<TProcessor, bool> inEnabled) where T : DFFilterBase
+        {
+            ShowVideoFilter<T>(inButton);
+            Click("Start");
+            bool capture = inButton == "Add to input stack";
+            TProcessor processor = (TProcessor)Processor(capture);
+            Assert.False(inEnabled(processor));
+            Check(true);
+            Assert.True(inEnabled(processor));
+            Assert.Null(Processor(!capture));
+            Click("Stop");
+        }
+
         [Fact]
         public void AutoContrastInTheInputStackSetsTheCapturesProcessor()
         {
-            ShowVideoFilter<FilterAutoContrast>("Add to input stack");
-            Click("Start");
-            Interop.LMVAutoContLib.LMVAutoCont processor = (Interop.LMVAutoContLib.LMVAutoCont)Processor(true);
-            Assert.False(processor.EnableAutoCont);
-            Check(true);
-            Assert.True(processor.EnableAutoCont);
-            Click("Stop");
+            AssertEnableReachesTheProcessor<FilterAutoContrast, Interop.LMVAutoContLib.LMVAutoCont>("Add to input stack", p => p.EnableAutoCont);
         }
 
         [Fact]
         public void AutoIntensityInTheOutputStackSetsThePlayersProcessor()
         {
-            ShowVideoFilter<FilterAutoIntensity>("Add to output stack");
-            Click("Start");
-            Interop.LMVAutoIntLib.LMVAutoInt processor = (Interop.LMVAutoIntLib.LMVAutoInt)Processor(false);
-            Assert.False(processor.EnableAutoInt);
-            Check(true);
-            Assert.True(processor.EnableAutoInt);
-            Assert.Null(Processor(true));
-            Click("Stop");
+            AssertEnableReachesTheProcessor<FilterAutoIntensity, Interop.LMVAutoIntLib.LMVAutoInt>("Add to output stack", p => p.EnableAutoInt);
         }
 
         [Fact]
         public void AutoLevelInTheInputStackSetsTheCapturesProcessor()
         {
-            ShowVideoFilter<FilterAutoLevel>("Add to input stack");
-            Click("Start");
-            Interop.LMVAutoLvlLib.LMVAutoLvl processor = (Interop.LMVAutoLvlLib.LMVAutoLvl)Processor(true);
-            Assert.False(processor.EnableAutoLvl);
-            Check(true);
-            Assert.True(processor.EnableAutoLvl);
-            Click("Stop");
+            AssertEnableReachesTheProcessor<FilterAutoLevel, Interop.LMVAutoLvlLib.LMVAutoLvl>("Add to input stack", p => p.EnableAutoLvl);
         }
 
         [Fact]
