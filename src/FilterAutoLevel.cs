@@ -144,7 +144,7 @@ namespace EW4App
         /// <summary>
         /// Inserts the filter into the capture graph when this block sits on the input stack,
         /// otherwise into the player graph, then pushes the stored settings. Each video channel
-        /// overwrites the index and instance, so only the last channel's filter is kept.
+        /// gets them as its filter is added; the index and instance kept are the last channel's.
         /// </summary>
         public override void PrepForRun()
         {
@@ -187,11 +187,11 @@ namespace EW4App
                         this.mFilterInstance = avHandler.Player.GetSubObject(512 + this.mFilterIndex) as LMVAutoLvl;
                     }
                 }
-            }
 
-            // Applies settings chosen before the filter existed, since EnableFilter only reaches
-            // the filter once an instance is held.
-            this.SetFilterParameters();
+                // Applies settings chosen before the filter existed, since EnableFilter only reaches
+                // the filter once an instance is held.
+                this.SetFilterParameters();
+            }
 
             //***
             base.PrepForRun();

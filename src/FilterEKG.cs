@@ -138,10 +138,10 @@ namespace EW4App
         }
 
         /// <summary>
-        /// The last computed bpm. It starts at 0 and persists across buffers, and is returned
-        /// whenever a window yields too few RR intervals.
+        /// The last computed bpm of each channel. It starts at 0 and persists across buffers, and
+        /// is returned whenever a window of that channel yields too few RR intervals.
         /// </summary>
-        private float lastRate;
+        private Dictionary<ChannelBase, float> lastRate = new Dictionary<ChannelBase, float>();
 
         #endregion CDS management
 
@@ -206,7 +206,7 @@ namespace EW4App
                 // history near the start.
                 if (windowSize > (200))
                 {
-                    filteredCe.Data[i] = ProcessWindow(window);
+                    filteredCe.Data[i] = ProcessWindow(window, filteredCe.Channel);
                 }
                 else
                 {
@@ -215,7 +215,7 @@ namespace EW4App
             }
         }
 
-        private float ProcessWindow(float[] dataIn)
+        private float ProcessWindow(float[] dataIn, ChannelBase inChannel)
         {
             // Uses every second sample, so Fs below is half the sample rate. For example, 4000 raw
             // samples at 1000 Hz become 2000 points at 500 Hz.
@@ -305,7 +305,7 @@ namespace EW4App
                     rrIntervals.Add(Math.Abs(anchors[i].Key - anchors[j].Key));
                 }
             }
-            // At least three intervals are needed. Otherwise the previous lastRate is kept.
+            // At least three intervals are needed. Otherwise the channel's previous lastRate is kept.
             if (rrIntervals.Count > 2)
             {
                 rrIntervals.Sort((a, b) => { return a != b ? a > b ? 1 : -1 : 0; });
@@ -313,9 +313,11 @@ namespace EW4App
                 // count. For example, Fs 500 and a median of 400 points give 60 × 500 / 400 = 75
                 // bpm.
                 var bpm = (float)(60 * Fs / rrIntervals[rrIntervals.Count / 2]);
-                lastRate = bpm;
+                lastRate[inChannel] = bpm;
             }
-            return (float)Math.Round(lastRate);
+            float rate;
+            lastRate.TryGetValue(inChannel, out rate);
+            return (float)Math.Round(rate);
         }
 
         #endregion Filtering

@@ -182,11 +182,11 @@ namespace EW4App
                     }
                     this.mFilterInstance = play.Player.GetSubObject(512 + this.mFilterIndex) as LMVEdgEnh;
                 }
-            }
 
-            // Stored settings are pushed to the new instance before base.PrepForRun runs, so the
-            // filter starts with the user's values.
-            this.SetFilterParameters();
+                // Stored settings are pushed to each channel's new instance, so every camera's
+                // filter starts with the user's values.
+                this.SetFilterParameters();
+            }
             
             base.PrepForRun();
         }

@@ -121,11 +121,6 @@ namespace EW4App
         protected override void ProcessTimeAvailable(ChannelDataSource sender, ChannelDataSource.TimeAvailableEventArgs e)
         {
             base.ProcessTimeAvailable(sender, e);
-
-            // Save off current channel being processed so that we can then
-            // instantiate recall points in history to know where the last
-            // successful integration sum value we had for this channel.
-            this.mCurrentProcessingChan = e.mChannel;
         }
 
         /// <summary>
@@ -139,6 +134,9 @@ namespace EW4App
         /// <returns>Fixed internal history value for the given filter</returns>
         public override SampleTime GetDesiredHistoryTimeInt(ChannelBase inChannel, SampleTime inT1, int inZoomLevel)
         {
+            // Save off current channel being processed, asked for just before its data is
+            // filtered, so that its recall points hold the last integration sum for this channel.
+            this.mCurrentProcessingChan = inChannel;
             SampleTime realHistory = DFController.Get().FirstAvailableTime;
             foreach (FilterIntegratorRecallPoint aPoint in this.mRecallPoints)
             {

@@ -196,11 +196,13 @@ namespace EW4App
             // Positions within the first mWindowWidth raw samples are written as 0.
             for (; i < rawData[0].Length; i++)
             {
+                // The mean is taken once per sample, before any channel takes the new sample.
+                float averageRMS = AverageRMS(filtSum, mWindowWidth);
                 for (j = 0; j < filteredCe.Count; j++)
                 {
                     if (i >= mWindowWidth)
                     {
-                        FilterSlidingRMS.AssignWithSlewRateLimit(SlewRateLimit, mMaxSlew, filteredCe[j].Data, i - (rawData[0].Length - filteredCe[0].Data.Length), AverageRMS( filtSum, mWindowWidth ), prevVal);
+                        FilterSlidingRMS.AssignWithSlewRateLimit(SlewRateLimit, mMaxSlew, filteredCe[j].Data, i - (rawData[0].Length - filteredCe[0].Data.Length), averageRMS, prevVal);
                     }
                     else
                     {

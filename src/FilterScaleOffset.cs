@@ -118,8 +118,10 @@ namespace EW4App
             scaleTextBox.Text = Scale.ToString();
             offsetTextBox.Text = Offset.ToString();
 
-            // These handlers are added each time the panel is shown, so after several displays one
-            // edit runs the handler several times.
+            // The handlers are removed before they are added, so reopening the panel never attaches
+            // them twice.
+            scaleTextBox.Validated -= scaleTextBox_Validated;
+            offsetTextBox.Validated -= offsetTextBox_Validated;
             scaleTextBox.Validated += scaleTextBox_Validated;
             offsetTextBox.Validated += offsetTextBox_Validated;
         }

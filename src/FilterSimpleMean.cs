@@ -85,6 +85,7 @@ namespace EW4App
 
             windowSizeTextBox.Text = WindowWidth.ToString();
 
+            windowSizeTextBox.Validated -= windowSizeTextBox_Validated;
             windowSizeTextBox.Validated += windowSizeTextBox_Validated;
         }
 

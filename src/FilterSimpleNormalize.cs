@@ -16,6 +16,11 @@ namespace EW4App
         private float mMaxVal;
         private float mOffset; 
 
+        private GroupBox uiTopControl;
+        private TextBox maxValTextBox;
+        private TextBox offsetTextBox;
+        private IParameterizedBlockUIHost mInHost;
+
         static Logger logger = new Logger("FilterNormalize");
         private SnapInDescription mDescription = new SnapInDescription("FilterSimpleNormalize", "Just normalize everything to a maximal value", 1);
         public object filterSync = new object();
@@ -54,6 +59,68 @@ namespace EW4App
             set
             {
                 mOffset = value;
+            }
+        }
+
+        /// <summary>
+        /// The order written here (MaxVal, then Offset) is the order SetParameters reads back; both
+        /// lists must change together.
+        /// </summary>
+        public override ObjectList GetParameters()
+        {
+            ObjectList oList = new ObjectList();
+            oList.Add(MaxVal);
+            oList.Add(Offset);
+            return oList;
+        }
+
+        public override void SetParameters(object inTopObj)
+        {
+            base.SetParameters(inTopObj);
+
+            ObjectList pList = inTopObj as ObjectList;
+            MaxVal = (float)pList[0];
+            Offset = (float)pList[1];
+        }
+
+        public override void DisplayParametersUI(IParameterizedBlockUIHost inHost)
+        {
+            mInHost = inHost;
+            if (uiTopControl == null)
+            {
+                InitializeComponent();
+            }
+            mInHost.HostPanel.Controls.Clear();
+            mInHost.HostPanel.Controls.Add(uiTopControl);
+            uiTopControl.Dock = DockStyle.Fill;
+
+            maxValTextBox.Text = MaxVal.ToString();
+            offsetTextBox.Text = Offset.ToString();
+        }
+
+        /// <summary>
+        /// Parses the text box that was left; bad text flashes it and keeps the stored value.
+        /// </summary>
+        private void textBox_Validated(object sender, EventArgs e)
+        {
+            TextBox box = (TextBox)sender;
+            try
+            {
+                float fTemp = float.Parse(box.Text);
+                if (box == maxValTextBox)
+                {
+                    MaxVal = fTemp;
+                }
+                else
+                {
+                    Offset = fTemp;
+                }
+                mInHost.SetDirty();
+            }
+            catch (Exception ex)
+            {
+                Sysout.FlashControl(box);
+                Sysout.Get().DisplayUserMessage(Base.EMessageSeverity.kError, EDUMOptions.edumCOk, "Error: " + ex.Message + "\n\nYou must correct this error before moving on", "Data error in " + box.Tag + " parameter");
             }
         }
 
@@ -165,6 +232,44 @@ namespace EW4App
                 // exception.
                 filteredCe.Data[i] = 100 * (rawData[i] - Offset)/MaxVal;
             }
+        }
+
+        private void InitializeComponent()
+        {
+            this.uiTopControl = new System.Windows.Forms.GroupBox();
+            this.maxValTextBox = new System.Windows.Forms.TextBox();
+            this.offsetTextBox = new System.Windows.Forms.TextBox();
+            Label label1 = new System.Windows.Forms.Label();
+            Label label2 = new System.Windows.Forms.Label();
+            // 
+            // uiTopControl
+            // 
+            this.uiTopControl.Controls.Add(label1);
+            this.uiTopControl.Controls.Add(this.maxValTextBox);
+            this.uiTopControl.Controls.Add(label2);
+            this.uiTopControl.Controls.Add(this.offsetTextBox);
+            this.uiTopControl.Name = "uiTopControl";
+            this.uiTopControl.Text = "Normalize";
+            // 
+            // label1, maxValTextBox
+            // 
+            label1.AutoSize = true;
+            label1.Location = new System.Drawing.Point(6, 32);
+            label1.Text = "Maximal value";
+            this.maxValTextBox.Location = new System.Drawing.Point(110, 29);
+            this.maxValTextBox.Name = "maxValTextBox";
+            this.maxValTextBox.Tag = "Maximal value";
+            this.maxValTextBox.Validated += new System.EventHandler(this.textBox_Validated);
+            // 
+            // label2, offsetTextBox
+            // 
+            label2.AutoSize = true;
+            label2.Location = new System.Drawing.Point(6, 71);
+            label2.Text = "Offset";
+            this.offsetTextBox.Location = new System.Drawing.Point(110, 68);
+            this.offsetTextBox.Name = "offsetTextBox";
+            this.offsetTextBox.Tag = "Offset";
+            this.offsetTextBox.Validated += new System.EventHandler(this.textBox_Validated);
         }
     }
 }

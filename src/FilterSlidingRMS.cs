@@ -122,6 +122,7 @@ namespace EW4App
 
             windowSizeTextBox.Text = WindowWidth.ToString();
 
+            windowSizeTextBox.Validated -= windowSizeTextBox_Validated;
             windowSizeTextBox.Validated += windowSizeTextBox_Validated;
         }
 

@@ -4,6 +4,7 @@ using SignalCache = DF.SignalCache;
 using System;
 using System.Drawing;
 using System.ServiceModel;
+using System.Windows.Forms;
 using Utilities;
 
 namespace EW4App
@@ -55,6 +56,95 @@ namespace EW4App
         {
             get { return mAbsoluteThreshold; }
             set { mAbsoluteThreshold = value; }
+        }
+
+        private GroupBox uiTopControl;
+        private CheckBox rectifyCheckBox;
+        private RadioButton absoluteRadioButton;
+        private RadioButton rangeRadioButton;
+        private TextBox absoluteTextBox;
+        private TextBox rangeTextBox;
+        private IParameterizedBlockUIHost mInHost;
+
+        /// <summary>
+        /// The order written here (Rectify, ThresholdMethod, RangePercent, AbsoluteThreshold) is the
+        /// order SetParameters reads back; both lists must change together.
+        /// </summary>
+        public override ObjectList GetParameters()
+        {
+            ObjectList oList = new ObjectList();
+            oList.Add(Rectify);
+            oList.Add(ThresholdMethod);
+            oList.Add(RangePercent);
+            oList.Add(AbsoluteThreshold);
+            return oList;
+        }
+
+        public override void SetParameters(object inTopObj)
+        {
+            base.SetParameters(inTopObj);
+
+            ObjectList pList = inTopObj as ObjectList;
+            Rectify = (bool)pList[0];
+            ThresholdMethod = (EThresholdMethod)pList[1];
+            RangePercent = (double)pList[2];
+            AbsoluteThreshold = (double)pList[3];
+        }
+
+        public override void DisplayParametersUI(IParameterizedBlockUIHost inHost)
+        {
+            mInHost = inHost;
+            if (uiTopControl == null)
+            {
+                InitializeComponent();
+            }
+            mInHost.HostPanel.Controls.Clear();
+            mInHost.HostPanel.Controls.Add(uiTopControl);
+            uiTopControl.Dock = DockStyle.Fill;
+
+            // The choices are shown with their handlers off, so showing them marks nothing dirty.
+            rectifyCheckBox.CheckedChanged -= choice_Changed;
+            rangeRadioButton.CheckedChanged -= choice_Changed;
+            rectifyCheckBox.Checked = Rectify;
+            rangeRadioButton.Checked = ThresholdMethod == EThresholdMethod.eRANGE;
+            absoluteRadioButton.Checked = !rangeRadioButton.Checked;
+            rectifyCheckBox.CheckedChanged += choice_Changed;
+            rangeRadioButton.CheckedChanged += choice_Changed;
+            absoluteTextBox.Text = AbsoluteThreshold.ToString();
+            rangeTextBox.Text = RangePercent.ToString();
+        }
+
+        private void choice_Changed(object sender, EventArgs e)
+        {
+            Rectify = rectifyCheckBox.Checked;
+            ThresholdMethod = rangeRadioButton.Checked ? EThresholdMethod.eRANGE : EThresholdMethod.eABSOLUTE;
+            mInHost.SetDirty();
+        }
+
+        /// <summary>
+        /// Parses the text box that was left; bad text flashes it and keeps the stored value.
+        /// </summary>
+        private void textBox_Validated(object sender, EventArgs e)
+        {
+            TextBox box = (TextBox)sender;
+            try
+            {
+                double dTemp = double.Parse(box.Text);
+                if (box == absoluteTextBox)
+                {
+                    AbsoluteThreshold = dTemp;
+                }
+                else
+                {
+                    RangePercent = dTemp;
+                }
+                mInHost.SetDirty();
+            }
+            catch (Exception ex)
+            {
+                Sysout.FlashControl(box);
+                Sysout.Get().DisplayUserMessage(EMessageSeverity.kError, EDUMOptions.edumCOk, "Error: " + ex.Message + "\n\nYou must correct this error before moving on", "Data error in " + box.Tag + " parameter");
+            }
         }
 
         public override void PrepForRun()
@@ -158,6 +248,55 @@ namespace EW4App
 
             // The comparison is strict, so a sample equal to the threshold gives 0.
             return ((inDataPoint > threshold) ? 1f : 0f);
+        }
+
+        private void InitializeComponent()
+        {
+            this.uiTopControl = new GroupBox();
+            this.rectifyCheckBox = new CheckBox();
+            this.absoluteRadioButton = new RadioButton();
+            this.rangeRadioButton = new RadioButton();
+            this.absoluteTextBox = new TextBox();
+            this.rangeTextBox = new TextBox();
+            // 
+            // uiTopControl
+            // 
+            this.uiTopControl.Controls.Add(this.rectifyCheckBox);
+            this.uiTopControl.Controls.Add(this.absoluteRadioButton);
+            this.uiTopControl.Controls.Add(this.absoluteTextBox);
+            this.uiTopControl.Controls.Add(this.rangeRadioButton);
+            this.uiTopControl.Controls.Add(this.rangeTextBox);
+            this.uiTopControl.Name = "uiTopControl";
+            this.uiTopControl.Text = "Threshold";
+            // 
+            // rectifyCheckBox
+            // 
+            this.rectifyCheckBox.AutoSize = true;
+            this.rectifyCheckBox.Location = new Point(6, 29);
+            this.rectifyCheckBox.Name = "rectifyCheckBox";
+            this.rectifyCheckBox.Text = "Rectify";
+            // 
+            // absoluteRadioButton, absoluteTextBox
+            // 
+            this.absoluteRadioButton.AutoSize = true;
+            this.absoluteRadioButton.Location = new Point(6, 62);
+            this.absoluteRadioButton.Name = "absoluteRadioButton";
+            this.absoluteRadioButton.Text = "Absolute threshold";
+            this.absoluteTextBox.Location = new Point(170, 60);
+            this.absoluteTextBox.Name = "absoluteTextBox";
+            this.absoluteTextBox.Tag = "Absolute threshold";
+            this.absoluteTextBox.Validated += new EventHandler(this.textBox_Validated);
+            // 
+            // rangeRadioButton, rangeTextBox
+            // 
+            this.rangeRadioButton.AutoSize = true;
+            this.rangeRadioButton.Location = new Point(6, 95);
+            this.rangeRadioButton.Name = "rangeRadioButton";
+            this.rangeRadioButton.Text = "Percent of range";
+            this.rangeTextBox.Location = new Point(170, 93);
+            this.rangeTextBox.Name = "rangeTextBox";
+            this.rangeTextBox.Tag = "Range percent";
+            this.rangeTextBox.Validated += new EventHandler(this.textBox_Validated);
         }
     }
 }

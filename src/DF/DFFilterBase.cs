@@ -96,6 +96,11 @@ namespace DF
         /// </summary>
         public virtual void ConnectInputChannel(ChannelBase inFromChan, ChannelDataPath inCDP)
         {
+            AddOutputChannel(inFromChan);
+        }
+
+        private void AddOutputChannel(ChannelBase inFromChan)
+        {
             bool driven = inFromChan.DataType == ReqChannelType && ReqChannelType != EDFChannelDataType.VIDEO;
             ChannelBase outChan = new ChannelBase(inFromChan.Name, inFromChan.DataType,
                 driven ? inFromChan.Creator : EChannelCreator.eCCInputFilterThroughAlways);
@@ -152,13 +157,21 @@ namespace DF
 
         /// <summary>
         /// Joins the filter to the block before it, as the controller does for each filter of the chain.
+        /// Only the channels of ReqChannelType go through ConnectInputChannel; the others pass through.
         /// </summary>
         internal void HookTo(IDFBlock inUpstream)
         {
             mInStream.InputBlock = inUpstream;
             foreach (ChannelBase inChan in inUpstream.InternalChannelList)
             {
-                ConnectInputChannel(inChan, inChan.OwnerCDPs[0]);
+                if (inChan.DataType != ReqChannelType)
+                {
+                    AddOutputChannel(inChan);
+                }
+                else
+                {
+                    ConnectInputChannel(inChan, inChan.OwnerCDPs[0]);
+                }
                 MakeOneCDS(mInternalChannelList[inChan.Name]);
                 if (inChan.DataType == ReqChannelType)
                 {
