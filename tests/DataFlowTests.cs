@@ -180,14 +180,16 @@ namespace EW4App.Tests
         }
 
         [Fact]
-        public void MultiChanRMSAveragesTheChannelsRMS()
+        public void MultiChanRMSGivesEveryChannelTheMeanOfTheChannelsRMS()
         {
-            BaseStation station = Connect(10, 2, Csv("A [mV],B [mV]", 4, i => "3,-4"));
+            BaseStation station = Connect(10, 2, Csv("A [mV],B [mV]", 4, i => (i + 1) + "," + 2 * (i + 1)));
             AddInput(new FilterMultiChanRMS()).SetParameters(new ObjectList { 2, false });
             Play(station);
 
-            AssertNear(new float[] { 0, 0, 3.5f, 3.5f }, Output("A", 4));
-            AssertNear(new float[] { 0, 0, 3.5f, 3.5f }, Output("B", 4));
+            // Windows (1, 2) and (2, 4), then (2, 3) and (4, 6): the mean of the two RMS values.
+            float[] expected = { 0, 0, (float)(Math.Sqrt(2.5) + Math.Sqrt(10)) / 2, (float)(Math.Sqrt(6.5) + Math.Sqrt(26)) / 2 };
+            AssertNear(expected, Output("A", 4));
+            AssertNear(expected, Output("B", 4));
         }
 
         [Fact]
@@ -199,6 +201,20 @@ namespace EW4App.Tests
 
             AssertNear(new float[] { 0.5f, 1, 1.5f, 2, 2.5f, 3 }, Output("A", 6));
             Assert.Equal("mV * s", End("A").Unit);
+        }
+
+        [Fact]
+        public void IntegratorBehindAMultiChannelFilterKeepsEachChannelsSum()
+        {
+            BaseStation station = Connect(100, 300, Csv("X [g],Y [g],Z [g]", 1200, i => "1,1,1"));
+            AddInput(new FilterAccInclination());
+            DFController.Get().AddFilter(DFController.Get().DFOutputFilterStackBlock, new FilterIntegrator());
+            Play(station);
+
+            // The angles start at sample 300: nine seconds of 35.264 and of 54.736 degrees.
+            Assert.Equal(9 * 35.264f, Output("X", 1200)[1199], 1);
+            Assert.Equal(9 * 35.264f, Output("Y", 1200)[1199], 1);
+            Assert.Equal(9 * 54.736f, Output("Z", 1200)[1199], 1);
         }
 
         [Fact]
@@ -215,6 +231,20 @@ namespace EW4App.Tests
             Assert.Equal(60f, bpm[799]);
             Assert.Equal("bpm", End("EKG").UnitShort);
             Assert.Equal(500f, End("EKG").ChannelDataSource.MaxY);
+        }
+
+        [Fact]
+        public void EKGKeepsEachChannelsRate()
+        {
+            float[] beat = { 0.3f, 0.8f, 1.0f, 0.8f, 0.3f, -0.2f, -0.4f, -0.2f };
+            Func<int, int, float> wave = (i, period) => i % period < beat.Length ? beat[i % period] : 0f;
+            BaseStation station = Connect(100, 100, Csv("A [mV],B [mV]", 1600, i => wave(i, 80) + "," + wave(i, 120)));
+            AddInput(new FilterEKG());
+            Play(station);
+
+            // 75 and 50 beats a minute; a window with too few beats keeps the channel's own last rate.
+            Assert.All(Output("A", 1600).Skip(800), bpm => Assert.Equal(75f, bpm));
+            Assert.All(Output("B", 1600).Skip(800), bpm => Assert.Equal(50f, bpm));
         }
 
         [Fact]
@@ -332,6 +362,29 @@ namespace EW4App.Tests
         }
 
         [Fact]
+        public void EveryCamerasVideoProcessorsGetTheFiltersSettings()
+        {
+            BaseStation station = Connect(10, 2, "A [mV]\n1\n", 2);
+            DFFilterBase[] filters = { new FilterAutoContrast(), new FilterAutoIntensity(), new FilterAutoLevel(), new FilterDeinterlace(), new FilterEdgeEnhance() };
+            foreach (DFFilterBase filter in filters)
+            {
+                AddInput(filter);
+            }
+            Play(station);
+
+            foreach (string camera in new[] { "Camera 1", "Camera 2" })
+            {
+                Interop.LTMMLib.CaptureControl capture = AVController.Get().GetCaptureForChannel((AVInputBlockChannel)End(camera).OriginChannel).Capture;
+                for (int i = 0; i < filters.Length; i++)
+                {
+                    // Every switch of the five filters is on by default, and off in the toolkit's processors.
+                    object processor = capture.GetSubObject(512 + i);
+                    Assert.All(processor.GetType().GetProperties().Where(pi => pi.PropertyType == typeof(bool)), pi => Assert.True((bool)pi.GetValue(processor, null), camera + " " + pi.Name));
+                }
+            }
+        }
+
+        [Fact]
         public void RangesPropagateDownTheChainAndRemovalRestoresTheUpstreamRange()
         {
             Connect(10, 2, "A [mV]\n1\n");
@@ -378,6 +431,19 @@ namespace EW4App.Tests
             Assert.Equal(2L, (long)cds.Events[1].Duration);
             Assert.Equal(2, raised);
             AssertNear(new float[] { 0, 2, 0, 0, 2, 2, 0 }, Output("A", 7));
+        }
+
+        [Fact]
+        public void EventGeneratorFindsEventsWithACameraInTheChain()
+        {
+            BaseStation station = Connect(10, 3, "A [mV]\n0\n2\n0\n", 1);
+            FilterEventGenerator generator = new FilterEventGenerator();
+            generator.FilteredEventParams.Add(new FilterEventGeneratorParam(new EventDefinition(EEventType.EEventType_RisingCrossing, false, "Up", "", 1, 0)));
+            DFController.Get().AddFilter(DFController.Get().DFOutputFilterStackBlock, generator);
+            Play(station);
+
+            Assert.Equal(1L, (long)((FilterCDS)End("A").ChannelDataSource).Events.Single().Time);
+            Assert.Equal(EChannelCreator.eCCInputFilterThroughAlways, End("Camera 1").Creator);
         }
 
         [Fact]

@@ -19,6 +19,11 @@ namespace EW4App.Tests
         private static bool sStarted;
 
         /// <summary>
+        /// The message boxes that Answer has closed.
+        /// </summary>
+        private static int sBoxes;
+
+        /// <summary>
         /// Starts the program once for all these tests; each test begins with a new empty test.
         /// </summary>
         private static MainForm Start()
@@ -108,6 +113,7 @@ namespace EW4App.Tests
                         // Closed once the field's flashing is over, as a user reading the message would.
                         if (inField == null || inField.BackColor == normal)
                         {
+                            sBoxes++;
                             form.Close();
                         }
                     }
@@ -184,6 +190,80 @@ namespace EW4App.Tests
             Click("Remove block");
             Assert.Equal(new DFFilterBase[] { mean }, DFController.Get().Chain);
             Assert.Empty(form.HostPanel.Controls);
+        }
+
+        [Fact]
+        public void APanelShownTwiceShowsOneErrorBoxForABadEntry()
+        {
+            Start();
+            DFFilterBase[] filters = { AddSnapIn<FilterScaleOffset>("Add to input stack"), AddSnapIn<FilterSimpleMean>("Add to input stack"), AddSnapIn<FilterSlidingRMS>("Add to input stack") };
+            foreach (DFFilterBase filter in filters)
+            {
+                SelectBlock(filter);
+                SelectBlock(filters.First(f => f != filter));
+                SelectBlock(filter);
+                sBoxes = 0;
+                bool flashed;
+                string field = filter is FilterScaleOffset ? "scaleTextBox" : "windowSizeTextBox";
+                Enter(field, "5x", out flashed);
+                Assert.Equal(1, sBoxes);
+                Enter(field, "50", out flashed);
+            }
+        }
+
+        /// <summary>
+        /// Saves the test and opens it again as the next start does; returns the block of the type.
+        /// </summary>
+        private static T SaveAndReopen<T>() where T : DFFilterBase
+        {
+            Click("Save");
+            DFController.Get().OpenTest(null);
+            MainForm.Get().StartUpFirstTest();
+            T reopened = (T)DFController.Get().Chain.Single();
+            SelectBlock(reopened);
+            return reopened;
+        }
+
+        [Fact]
+        public void SimpleNormalizeTakesItsMaximumAndOffsetFromItsPanelAndKeepsThemWithTheTest()
+        {
+            MainForm form = Start();
+            SelectBlock(AddSnapIn<FilterSimpleNormalize>("Add to input stack"));
+            Click("Save");
+            bool flashed;
+            Assert.StartsWith("Data error in Maximal value parameter: ", Enter("maxValTextBox", "four", out flashed));
+            Assert.True(flashed);
+            Assert.False(form.Dirty);
+            Assert.Null(Enter("maxValTextBox", "4", out flashed));
+            Assert.Null(Enter("offsetTextBox", "-1", out flashed));
+            Assert.True(form.Dirty);
+
+            FilterSimpleNormalize reopened = SaveAndReopen<FilterSimpleNormalize>();
+            Assert.Equal(new[] { 4f, -1f }, new[] { reopened.MaxVal, reopened.Offset });
+            Assert.Equal("4", Field<TextBox>("maxValTextBox").Text);
+        }
+
+        [Fact]
+        public void ThresholdTakesItsSettingsFromItsPanelAndKeepsThemWithTheTest()
+        {
+            MainForm form = Start();
+            SelectBlock(AddSnapIn<FilterThreshold>("Add to input stack"));
+            Click("Save");
+            Assert.True(Field<RadioButton>("absoluteRadioButton").Checked);
+            Assert.False(form.Dirty);
+            bool flashed;
+            Assert.StartsWith("Data error in Range percent parameter: ", Enter("rangeTextBox", "half", out flashed));
+            Assert.True(flashed);
+            Assert.Null(Enter("rangeTextBox", "30", out flashed));
+            Assert.Null(Enter("absoluteTextBox", "0.5", out flashed));
+            Field<CheckBox>("rectifyCheckBox").Checked = true;
+            Field<RadioButton>("rangeRadioButton").Checked = true;
+            Assert.True(form.Dirty);
+
+            FilterThreshold reopened = SaveAndReopen<FilterThreshold>();
+            Assert.Equal(new object[] { true, FilterThreshold.EThresholdMethod.eRANGE, 30.0, 0.5 }, new object[] { reopened.Rectify, reopened.ThresholdMethod, reopened.RangePercent, reopened.AbsoluteThreshold });
+            Assert.True(Field<RadioButton>("rangeRadioButton").Checked);
+            Assert.True(Field<CheckBox>("rectifyCheckBox").Checked);
         }
 
         [Fact]
