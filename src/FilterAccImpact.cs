@@ -158,6 +158,10 @@ namespace EW4App
         public override void StopDF()
         {
             base.StopDF();
+            // The coefficient buffers are released at stop; StartDF makes them again.
+            AlignedFree(mCoefs);
+            AlignedFree(mCoefs2);
+            mCoefs = mCoefs2 = IntPtr.Zero;
         }
 
         protected override void ProcessTimeAvailable(ChannelDataSource sender,
@@ -209,7 +213,7 @@ namespace EW4App
             IntPtr ptr = AlignedMallocFloat(new float[NUM_TAPS], NUM_TAPS);
             for (int t = s; t < end; t++)
             {
-                AssignReverseOrder(ptr, rawData1, t - NUM_TAPS, NUM_TAPS);
+                AssignReverseOrder(ptr, rawData1, t - NUM_TAPS + 1, NUM_TAPS);
                 dotVal = FastVectorizedDotProduct(mCoefs, ptr, NUM_TAPS, m_bSSESupport);
                 // The first stage is rectified before it feeds the second. Its output has
                 // rawData.Length - 127 samples.
@@ -224,7 +228,7 @@ namespace EW4App
             end = rawData1.Length;
             for (int t = s; t < end; t++)
             {
-                AssignReverseOrder(ptr, rawData1, t - NUM_TAPS, NUM_TAPS);
+                AssignReverseOrder(ptr, rawData1, t - NUM_TAPS + 1, NUM_TAPS);
                 dotVal = FastVectorizedDotProduct(mCoefs2, ptr, NUM_TAPS, m_bSSESupport);
                 filteredData[t - NUM_TAPS] = dotVal;
             }

@@ -200,6 +200,9 @@ namespace EW4App
         public override void StopDF()
         {
             base.StopDF();
+            // The coefficient block is released at stop; StartDF makes it again.
+            AlignedFree(mCoefs);
+            mCoefs = IntPtr.Zero;
         }
 
         protected override void ProcessTimeAvailable(ChannelDataSource sender, ChannelDataSource.TimeAvailableEventArgs e)
@@ -233,16 +236,15 @@ namespace EW4App
         {
             for (int iChannel = 0; iChannel < rawData.Length; iChannel++)
             {
-                // Until 255 samples of history exist, the channel is zeroed. The method then
-                // returns at once, so later channels and the angle step are skipped for this
-                // block.
+                // Until 255 samples of history exist, the channel is zeroed and the next channel
+                // is taken.
                 if ((long)filteredCe[iChannel].T1 < NUM_TAPS)
                 {
                     for (int i = 0; i < filteredCe[iChannel].Data.Length; i++)
                     {
                         filteredCe[iChannel].Data[i] = 0;
                     }
-                    return;
+                    continue;
                 }
 
                 float[] raw = rawData[iChannel];
@@ -254,12 +256,12 @@ namespace EW4App
                 int dataLength = raw.Length;
 
                 // A single aligned scratch window is allocated per channel and freed after its
-                // loop. It holds the 255 inputs in reverse order for the dot product with the
-                // coefficients.
+                // loop. It holds the 255 inputs up to raw index n in reverse order for the dot
+                // product with the coefficients.
                 IntPtr vectorData = AlignedMallocFloat(new float[NUM_TAPS], NUM_TAPS);
                 for (int nDataIdx = nStartingIdx; nDataIdx < dataLength; nDataIdx++)
                 {
-                    AssignReverseOrder(vectorData, raw, nDataIdx - NUM_TAPS, NUM_TAPS);
+                    AssignReverseOrder(vectorData, raw, nDataIdx - NUM_TAPS + 1, NUM_TAPS);
                     fResult = FastVectorizedDotProduct(mCoefs, vectorData, NUM_TAPS, m_bSSESupport);
                     // The raw buffer starts with the 255 history samples, so output index 0 lines
                     // up with raw index 255. The result for raw index n is written to dest[n -

@@ -88,8 +88,8 @@ namespace EW4App
         public object filterSync = new object();
 
         /// <summary>
-        /// Writes each source sample plus 0.25 into the destination, so 1.0 becomes 1.25. The
-        /// destination sample count sets the length, and src must hold at least that many samples.
+        /// Copies each source sample unchanged into the destination. The destination sample count
+        /// sets the length, and src must hold at least that many samples.
         /// </summary>
         public override void FilterData(float[] src, CacheEntry ceDest)
         {
@@ -98,7 +98,7 @@ namespace EW4App
             {
                 for (int i = 0; i < ceDest.NumSamples; ++i)
                 {
-                    ceDest.Data[i] = src[i] + 0.25f;
+                    ceDest.Data[i] = src[i];
                 }
             }
         }

@@ -232,8 +232,15 @@ namespace EW4App
             this.descriptionTextBox.Text = sourceED.Description;
             this.descriptionTextBox.WordWrap = true;
 
-            // Choosing a definition replaces every param with one that has no CDP, so it binds to
-            // any connected channel.
+            // Showing the panel selects the first param's definition again; those params keep
+            // their connected channels.
+            if (this.FilteredEventParams.Count > 0 && DFController.Get().MatchED(this.FilteredEventParams[0].EventDef) == sourceED)
+            {
+                return;
+            }
+
+            // Choosing another definition replaces every param with one that has no CDP, so it
+            // binds to any connected channel.
             this.FilteredEventParams = new FilterEventGeneratorParamList();
             this.FilteredEventParams.Add(new FilterEventGeneratorParam(sourceED));
         }
@@ -535,10 +542,10 @@ namespace EW4App
                 // copies 50 samples from source index 20 into rawData[0..49].
                 Array.Copy(sourceCe.Data, (long)(t1 - sourceCe.T1), rawData, sizeCopied, (long)(sourceCe.T2 - t1));
                 sizeCopied += (int)(sourceCe.T2 - t1);  // for next round
-                // The next request starts where this source entry ended, and the end moves to the
-                // event's own end time rather than the history-extended window.
+                // The next request starts where this source entry ended, and the end stays at the
+                // cache entry's end, which rawData was sized to.
                 t1 = sourceCe.T2;
-                t2 = new SampleTime(e.mT2);
+                t2 = new SampleTime(ce.T2);
             }
             while (moreData == true);
 

@@ -197,6 +197,9 @@ namespace EW4App
         public override void StopDF()
         {
             base.StopDF();
+            // The coefficient block is released at stop; StartDF makes it again.
+            AlignedFree(mCoefs);
+            mCoefs = IntPtr.Zero;
         }
 
         protected override void ProcessTimeAvailable(ChannelDataSource sender, ChannelDataSource.TimeAvailableEventArgs e)
@@ -229,15 +232,15 @@ namespace EW4App
         {
             for (int iChannel = 0; iChannel < rawData.Length; iChannel++)
             {
-                // Until 255 samples of history exist, the channel is zeroed and the method
-                // returns. Remaining channels and the angle step are skipped for this block.
+                // Until 255 samples of history exist, the channel is zeroed and the next channel
+                // is taken.
                 if ((long)filteredCe[iChannel].T1 < NUM_TAPS)
                 {
                     for (int i = 0; i < filteredCe[iChannel].Data.Length; i++)
                     {
                         filteredCe[iChannel].Data[i] = 0;
                     }
-                    return;
+                    continue;
                 }
 
                 float[] raw = rawData[iChannel];
@@ -253,7 +256,7 @@ namespace EW4App
                 IntPtr vectorData = AlignedMallocFloat(new float[NUM_TAPS], NUM_TAPS);
                 for (int nDataIdx = nStartingIdx; nDataIdx < dataLength; nDataIdx++)
                 {
-                    AssignReverseOrder(vectorData, raw, nDataIdx - NUM_TAPS, NUM_TAPS);
+                    AssignReverseOrder(vectorData, raw, nDataIdx - NUM_TAPS + 1, NUM_TAPS);
                     fResult = FastVectorizedDotProduct(mCoefs, vectorData, NUM_TAPS, m_bSSESupport);
                     // Output index 0 lines up with raw index 255, because raw begins with the 255
                     // history samples.

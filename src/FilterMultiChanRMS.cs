@@ -58,7 +58,8 @@ namespace EW4App
         public int WindowWidth
         {
             get { return mWindowWidth; }
-            set { mWindowWidth = value; }
+            // Taken under the filter lock, so a buffer being filtered keeps one width.
+            set { lock (filterSync) { mWindowWidth = value; } }
         }
 
         public bool SlewRateLimit

@@ -50,7 +50,11 @@ namespace EW4App
 
             set
             {
-                mWindowWidth = value;
+                // Taken under the filter lock, so a buffer being filtered keeps one width.
+                lock (filterSync)
+                {
+                    mWindowWidth = value;
+                }
             }
         }
 

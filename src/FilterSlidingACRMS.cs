@@ -32,8 +32,9 @@ namespace EW4App
         {
             get { return mWindowWidth; }
             // Clamped to at least 1, so ProcessBuffer's "i % mWindowWidth" and its division by
-            // mWindowWidth never see zero.
-            set { mWindowWidth = Math.Max(1, value); }
+            // mWindowWidth never see zero; taken under the filter lock, so a buffer being filtered
+            // keeps one width.
+            set { lock (filterSync) { mWindowWidth = Math.Max(1, value); } }
         }
 
         bool mSlewRateLimit;

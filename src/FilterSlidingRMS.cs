@@ -68,8 +68,12 @@ namespace EW4App
             set
             {
                 // Clamped to at least 1 so the window buffer and the division in ProcessBuffer
-                // never use zero.
-                mWindowWidth = Math.Max(1,value);
+                // never use zero; taken under the filter lock, so a buffer being filtered keeps
+                // one width.
+                lock (filterSync)
+                {
+                    mWindowWidth = Math.Max(1,value);
+                }
             }
         }
 

@@ -92,13 +92,13 @@ namespace EW4App.Tests
         }
 
         [Fact]
-        public void DebugDumpAddsAQuarter()
+        public void DebugDumpPassesTheSamplesThroughUnchanged()
         {
             BaseStation station = Connect(10, 2, "A [mV]\n1\n2\n3\n");
             AddInput(new FilterDebugDump());
             Play(station);
 
-            AssertNear(new float[] { 1.25f, 2.25f, 3.25f }, Output("A", 3));
+            AssertNear(new float[] { 1, 2, 3 }, Output("A", 3));
         }
 
         [Fact]
@@ -341,8 +341,8 @@ namespace EW4App.Tests
             AddInput(new FilterDebugDump());
             Play(station);
 
-            // 1 2 3 4 -> -3 -1 1 3 -> +0.25 -> rectified.
-            AssertNear(new float[] { 2.75f, 0.75f, 1.25f, 3.25f }, Output("A", 4));
+            // 1 2 3 4 -> -3 -1 1 3 -> unchanged -> rectified.
+            AssertNear(new float[] { 3, 1, 1, 3 }, Output("A", 4));
             Assert.Equal("V", End("A").Unit);
         }
 

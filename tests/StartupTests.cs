@@ -368,6 +368,26 @@ namespace EW4App.Tests
             Assert.Same(back, Field<ComboBox>("eventSelectorComboBox").SelectedItem);
         }
 
+        [Fact]
+        public void ShowingTheEventPanelDuringARunKeepsFindingTheEvents()
+        {
+            Start();
+            EventDefinition tilt = new EventDefinition(EEventType.EEventType_FallingCrossing, false, "Tilt " + Guid.NewGuid(), "", 0.5f, 0);
+            DFController.Get().AddUniqueEventDefinition(tilt);
+            FilterEventGenerator generator = AddSnapIn<FilterEventGenerator>("Add to output stack");
+            generator.FilteredEventParams.Add(new FilterEventGeneratorParam(tilt));
+            Click("Start");
+            DFController.Get().InputBlock.Station.DeliverNextBlock();
+            SelectBlock(generator);
+            while (DFController.Get().InputBlock.Station.DeliverNextBlock())
+            {
+            }
+            Click("Stop");
+
+            FilterCDS accZ = (FilterCDS)DFController.Get().LastBlock.InternalChannelList["ACC Z"].ChannelDataSource;
+            Assert.Equal(534L, (long)accZ.Events.Single().Time);
+        }
+
         /// <summary>
         /// A test on a base station with one camera, the video filter added to the stack and shown
         /// with its check boxes cleared.
