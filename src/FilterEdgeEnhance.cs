@@ -327,7 +327,7 @@ namespace EW4App
 
         #region Debug
 
-        static Logger logger = new Logger("FilterDeinterlace");
+        static Logger logger = new Logger("FilterEdgeEnhance");
         
         #endregion
     }

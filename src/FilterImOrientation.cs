@@ -24,7 +24,7 @@ namespace EW4App
         SnapInDescription mDescription = new SnapInDescription("FilterImOrientation", "Convert convert im data to quaternions", 1);
 
         
-        static Logger logger = new Logger("FilterAccInclination");
+        static Logger logger = new Logger("FilterImOrientation");
 
         public object filterSync = new object();
         private const int NUM_TAPS = 255;

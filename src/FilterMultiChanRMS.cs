@@ -29,7 +29,7 @@ namespace EW4App
         float mMaxSlew;
         bool  mSlewRateLimit;
 
-        static Logger logger = new Logger("FilterSlidingRMS");
+        static Logger logger = new Logger("FilterMultiChanRMS");
 
         public object filterSync = new object();
 

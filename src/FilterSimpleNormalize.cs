@@ -21,7 +21,7 @@ namespace EW4App
         private TextBox offsetTextBox;
         private IParameterizedBlockUIHost mInHost;
 
-        static Logger logger = new Logger("FilterNormalize");
+        static Logger logger = new Logger("FilterSimpleNormalize");
         private SnapInDescription mDescription = new SnapInDescription("FilterSimpleNormalize", "Just normalize everything to a maximal value", 1);
         public object filterSync = new object();
 

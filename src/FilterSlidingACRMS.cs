@@ -13,7 +13,7 @@ namespace EW4App
     [CompanyInfo(Name = "Evrelix, Inc.", Url = "www.Evrelix.com")]
     public class FilterSlidingACRMS : DFFilterBase, IEMGSnapIn
     {
-        static Utilities.Logger logger = new Utilities.Logger("FilterSlidingRMS");
+        static Utilities.Logger logger = new Utilities.Logger("FilterSlidingACRMS");
 
         SnapInDescription mDescription;
         SnapInDescription IEMGSnapIn.Description
