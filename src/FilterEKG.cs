@@ -204,7 +204,7 @@ namespace EW4App
 
                 // Windows of 200 samples or fewer output 0. This happens when inT1 caps the
                 // history near the start.
-                if (windowSize > (200))
+                if (windowSize > 200)
                 {
                     filteredCe.Data[i] = ProcessWindow(window, filteredCe.Channel);
                 }
@@ -233,7 +233,7 @@ namespace EW4App
             }
             // Tapers the last 0.1 s linearly toward zero. At Fs 500 this covers the last 50
             // points, with multipliers from 1 down to 0.02.
-            for (int i = (int)(data.Length - (int)(Fs * 0.1)); i < data.Length; i++)
+            for (int i = data.Length - (int)(Fs * 0.1); i < data.Length; i++)
                 data[i] *= (data.Length - i) / (float)(Fs * 0.1);
 
             float min = float.MaxValue, max = float.MinValue;

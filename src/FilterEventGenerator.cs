@@ -456,7 +456,7 @@ namespace EW4App
                 filterCDSList.Add((FilterCDS)cb.LocalChannelDataSource);
             }
 
-            ce = filteredCDS.FindCacheEntryAtTime(e.mT1, (int)e.mZoomLevel);
+            ce = filteredCDS.FindCacheEntryAtTime(e.mT1, e.mZoomLevel);
             if (ce == null)
             {
                 return;
@@ -576,7 +576,7 @@ namespace EW4App
                     {
                         // Users already notified through the filtered channel are skipped, so each
                         // data user gets one DataReady per entry.
-                        if (!(filteredCDS.DataUsers.Contains(da)) == true)
+                        if (!filteredCDS.DataUsers.Contains(da))
                         {
                             da.RaiseDataReady(outChans[i], ce.T1, ce.T2, ce.Zoom);
                         }

@@ -142,7 +142,7 @@ namespace EW4App
         {
             if (inChannel.OwnerBlockNeedsDriver && inChannel.Configured)
             {
-                ChannelDataSource newCDS = new FilterCDS((DFFilterBase)this);
+                ChannelDataSource newCDS = new FilterCDS(this);
                 newCDS.Name = inChannel.Name + " (data source)";
                 newCDS.MinY = (float)inChannel.OwnerCDPs[0].Sensor.SensorToVoltage(-90, inChannel);
                 newCDS.MaxY = (float)inChannel.OwnerCDPs[0].Sensor.SensorToVoltage(90, inChannel);

@@ -200,7 +200,7 @@ namespace EW4App
                 // A recall point is used only when it ends exactly where rawData begins, that is
                 // T2 minus the buffer length; otherwise the sum starts from zero.
                 if ((thePoint.Channel == this.mCurrentProcessingChan) &&
-                    (((long)(thePoint.Time)) == (((long)filteredCe.T2) - (long)rawData.Length)))
+                    ((long)thePoint.Time == (long)filteredCe.T2 - rawData.Length))
                 {
                     sum = thePoint.CumulativeSum;
                 }

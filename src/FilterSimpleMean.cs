@@ -172,7 +172,7 @@ namespace EW4App
                 {
                     // Output index is i minus the history length; for 150 raw and 100 output
                     // samples, raw index 50 writes output index 0.
-                    filteredCe.Data[i - (rawData.Length - filteredCe.Data.Length)] = (float)(windSum / mWindowWidth);
+                    filteredCe.Data[i - (rawData.Length - filteredCe.Data.Length)] = windSum / mWindowWidth;
                 }
                 else
                 {

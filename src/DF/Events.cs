@@ -71,7 +71,7 @@ namespace DF
             {
                 end++;
             }
-            return new EventOccurrence(this, time, new SampleTime((long)(end - index)));
+            return new EventOccurrence(this, time, new SampleTime(end - index));
         }
 
         private bool Holds(float inValue)
