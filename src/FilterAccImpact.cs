@@ -206,12 +206,10 @@ namespace EW4App
             float[] rawData1 = rawData;
             float[] filteredData = new float[rawData1.Length - NUM_TAPS];
             float dotVal = 0;
-            int s = NUM_TAPS;
-            int end = rawData1.Length;
             // One scratch buffer of 127 floats is reused for every tap window in both stages and
             // freed at the end.
             IntPtr ptr = AlignedMallocFloat(new float[NUM_TAPS], NUM_TAPS);
-            for (int t = s; t < end; t++)
+            for (int t = NUM_TAPS; t < rawData1.Length; t++)
             {
                 AssignReverseOrder(ptr, rawData1, t - NUM_TAPS + 1, NUM_TAPS);
                 dotVal = FastVectorizedDotProduct(mCoefs, ptr, NUM_TAPS, m_bSSESupport);
@@ -223,10 +221,7 @@ namespace EW4App
             // The second stage writes straight into the destination. With rawData.Length =
             // Data.Length + 254 it fills every output sample.
             filteredData = filteredCe.Data;
-            dotVal = 0;
-            s = NUM_TAPS;
-            end = rawData1.Length;
-            for (int t = s; t < end; t++)
+            for (int t = NUM_TAPS; t < rawData1.Length; t++)
             {
                 AssignReverseOrder(ptr, rawData1, t - NUM_TAPS + 1, NUM_TAPS);
                 dotVal = FastVectorizedDotProduct(mCoefs2, ptr, NUM_TAPS, m_bSSESupport);

@@ -248,13 +248,10 @@ namespace EW4App
                 float fResult = 0f;
 
                 // do SSE version 
-                int nStartingIdx = NUM_TAPS;
-                int dataLength = raw.Length;
-
                 // One aligned scratch window is allocated per channel and freed after its loop. It
                 // holds the inputs in reverse order for the dot product.
                 IntPtr vectorData = AlignedMallocFloat(new float[NUM_TAPS], NUM_TAPS);
-                for (int nDataIdx = nStartingIdx; nDataIdx < dataLength; nDataIdx++)
+                for (int nDataIdx = NUM_TAPS; nDataIdx < raw.Length; nDataIdx++)
                 {
                     AssignReverseOrder(vectorData, raw, nDataIdx - NUM_TAPS + 1, NUM_TAPS);
                     fResult = FastVectorizedDotProduct(mCoefs, vectorData, NUM_TAPS, m_bSSESupport);

@@ -133,10 +133,8 @@ namespace EW4App
             Control theIssue = null;
             try
             {
-                double dTemp = 0;
                 theIssue = offsetTextBox;
-                dTemp = double.Parse(offsetTextBox.Text);
-                Offset = dTemp;
+                Offset = double.Parse(offsetTextBox.Text);
                 // The host is marked dirty only after a successful parse, so bad text leaves the
                 // stored value and the dirty state as they were.
                 mInHost.SetDirty();
@@ -154,11 +152,8 @@ namespace EW4App
             Control theIssue = null;
             try
             {
-                double dTemp = 0;
                 theIssue = scaleTextBox;
-                dTemp = double.Parse(scaleTextBox.Text);
-
-                Scale = dTemp;
+                Scale = double.Parse(scaleTextBox.Text);
                 mInHost.SetDirty();
                 theIssue = null;
             }
