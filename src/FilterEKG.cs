@@ -80,7 +80,7 @@ namespace EW4App
 
         /// <summary>
         /// Restores the input's min/max mode and bounds on the output source, but only while it is
-        /// still Predefined, the state this filter sets.
+        /// still eStaticPropagate, the state this filter sets.
         /// </summary>
         public override void UnhookFromStack()
         {
