@@ -169,7 +169,7 @@ namespace EW4App
                     else
                     {
                         // The filter instance is reached at sub-object 512 plus the index returned
-                        // by AddFilter, so index 2 maps to 513 + 1 = 514.
+                        // by AddFilter, so index 2 maps to 514.
                         this.mFilterInstance = avHandler.Capture.GetSubObject(512 + this.mFilterIndex) as LMVAutoLvl;
                     }
                 }

@@ -17,7 +17,7 @@ namespace EW4App
         private int mFilterIndex = 0;
         private LMVEdgEnh mFilterInstance = null;
         
-        private SnapInDescription mDescription = new SnapInDescription("Edge Enhance Filter", "LEAD Video Edge Enhance Filter", 0x1);
+        private SnapInDescription mDescription = new SnapInDescription("Edge Enhance Filter", "LEAD Video Edge Enhance Filter", 1);
 
         private bool mEnableFilter = true;
         private bool mEnableMultiplier = true;

@@ -554,7 +554,7 @@ namespace EW4App
             {
                 // copy the filtered result into the output buffer
                 // We are using length here rather than the consistently named NumSamples
-                // because the arrays in SignalcachetDescriptor.Data are padded for efficient block copies.
+                // because the arrays in CacheEntry.Data are padded for efficient block copies.
                 System.Array.Copy(rawData, (long)deltaHistory, ce.Data, 0, rawData.Length - (long)deltaHistory);
                 for (int i = 0; i < filterCDSList.Count; i++)
                 {

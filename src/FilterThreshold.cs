@@ -177,7 +177,7 @@ namespace EW4App
             eABSOLUTE,
             eRANGE
         }
-        #region channel mangement stuff
+        #region channel management stuff
 
         public override void FilterData(float[] rawData, SignalCache.CacheEntry ceDest)
         {
