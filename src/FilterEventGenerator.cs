@@ -545,7 +545,6 @@ namespace EW4App
                 // The next request starts where this source entry ended, and the end stays at the
                 // cache entry's end, which rawData was sized to.
                 t1 = sourceCe.T2;
-                t2 = new SampleTime(ce.T2);
             }
             while (moreData == true);
 
